@@ -5,6 +5,7 @@ using System.Linq;
 using System.Xml.Serialization;
 using System.IO;
 using UnityEngine;
+using TohoPolyEnum;
 
 /// <summary>
 /// ゲーム盤面
@@ -130,14 +131,14 @@ public class GM_GAMEBOARD : GameMode
             getSpr("FONT").Info.FontHeight = eFONTSIZE.FS_HUGE;
             
             // 御籤金額を初期化
-            GI.mikujiCost = new ArrayList();
+            tohopoly.gi.mikujiCost = new ArrayList();
             for (int i = 0; i < 12; i++)
             {
                 GI.mikujiCost.Add(0);
             }
 
             // アイテムの値段を入れるリストを作成
-            GI.itemCost = new ArrayList();
+            tohopoly.gi.itemCost = new ArrayList();
             for (int i = 0; i < 18; i++)
             {
                 GI.itemCost.Add(ItemCost[i]);

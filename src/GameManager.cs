@@ -789,7 +789,7 @@ public class GameManager : MonoBehaviour {
 		}
 	}
 
-	public AudioSource PlaySe(string fname,bool loop)
+	public AudioSource PlaySe(string fname,bool loop=false)
 	{
 		AudioClip se = Resources.Load("Sound/"+fname,typeof(AudioClip)) as AudioClip;
 		

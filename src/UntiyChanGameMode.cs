@@ -42,7 +42,7 @@ public class GM_ASKWHICH : GameMode
 			foreach( Sprite s in OwnerList ){
 				// Only enabled buttons are shown again, so directions turned off by setDir stay
 				// hidden while blinking.
-				if(s.Info.Enabled && s.Info.ButtonStat==Sprite.eBUTTON.NORMAL){
+				if(s.Info.Enabled && s.Info.ButtonStat==eButtonState.NORMAL){
 					s.Info.Visible = true;
 				}
 			}
@@ -50,7 +50,7 @@ public class GM_ASKWHICH : GameMode
 			foreach( Sprite s in OwnerList ){
 				// Buttons not in the NORMAL state are left as they are, so a hovered or pressed
 				// arrow does not vanish.
-				if(s.Info.ButtonStat==Sprite.eBUTTON.NORMAL){
+				if(s.Info.ButtonStat==eButtonState.NORMAL){
 					s.Info.Visible = false;
 				}
 			}

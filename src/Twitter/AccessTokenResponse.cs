@@ -1,4 +1,3 @@
-using TinyJSON;
 
 namespace Twitter
 {

@@ -1,0 +1,32 @@
+using System;
+using System.IO;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>A host of its own for each test, with a fresh persistent data folder.</summary>
+public abstract class HostTest : IDisposable
+{
+	protected readonly string Dir = Path.Combine(Path.GetTempPath(), "tohopoly-test-" + Guid.NewGuid().ToString("N"));
+	protected Host H;
+
+	protected Host Start(string mode = "GM_LOGO")
+	{
+		H = new Host(mode, Dir);
+		return H;
+	}
+
+	/// <summary>Starts at the title, past the logo.</summary>
+	protected Host Title()
+	{
+		Start();
+		H.Wait(6);
+		Assert.Equal(eGAMEMODE.GM_TITLEMENU, H.Game.CurrentMode.thisMode);
+		return H;
+	}
+
+	public void Dispose()
+	{
+		try { Directory.Delete(Dir, true); } catch (IOException) {}
+	}
+}
