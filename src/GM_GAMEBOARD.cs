@@ -1353,8 +1353,8 @@ public class GM_GAMEBOARD : GameMode
             AreaInfo info2 = getAreaInfo(info.X, info.Y);
             // Income -1 marks the item shop. The local player stops to shop on passing. A computer
             // buys only when more than one step is left, because the final landing is handled by
-            // askingPurchase.
-            if (info2.Income == -1)
+            // askingPurchase. A branch step has not moved yet, so the shop is not opened again.
+            if (info2.Income == -1 && !stp)
             {
                 Debug.Log("progress内での香霖堂 step = " + info.step);
                 if (info.User == 0)
@@ -5489,7 +5489,7 @@ public class GM_GAMEBOARD : GameMode
                 int call = evalAssetValue(cid, info.ID);
                 if ((smaller < call) && (call < bigger))
                 {
-                    prcs.Add(info.ID);
+                    prcs.Add((int)info.ID);
                     Debug.Log("提供リスト " + info.Name);
                 }
             }

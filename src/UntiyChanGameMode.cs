@@ -688,8 +688,8 @@ public class GM_CHARASELECT : GameMode
 	private bool checkCharaUnlocked(int n)
 	{
 		bool ret = false;
-		// Achievement numbers are 1-based while n is 0-based here.
-		if( tohopoly.getAchievement( n+1 ) ) ret = true;
+		// n is a page index, turned into a character ID before the achievement check.
+		if( tohopoly.getAchievement( getIndex2CharaID(n) ) ) ret = true;
 		return ret;
 	}
 	private bool checkCharaHasStory(int n)
