@@ -36,7 +36,7 @@ public class GM_REDIST : GameMode {
 	public override void OnLClick(object obj) {
 		Sprite spr = (Sprite)obj;
 
-		switch (spr.Info.Name) {
+		switch (spr.Info.getName()) {
 		case "Btn_ICEOK":
 			// An empty entry just closes. One literal phrase resets to the limited version and
 			// sends nothing.

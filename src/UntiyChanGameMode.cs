@@ -837,7 +837,7 @@ public class GM_CONFIG : GameMode
 			startChrno = -1;
 			OverlapMode(eGAMEMODE.GM_REDIST,true);
 		}
-		if( Input.GetKey(KeyCode.Escape) && getSpr("Btn_CFGOK").Info.Visible ){
+		if( Input.GetKey(KeyCode.Escape) && getSpr("Btn_OK").Info.Visible ){
 			((TOHOPOLY)gameMgr).SysSaveData();
 			gameMgr.PlaySe("se099");
 			RemoveMode();
