@@ -62,9 +62,9 @@ public class GM_LOBBY : GameMode
         if (!doneTesting)
             TestConnection();
         
-        // Spaceキーが押下げられたか？ & 『メニューに戻る(OK)』ボタンが表示中か
-        if ( Input.GetKey( KeyCode.Space) && getSpr("Btn_OK").Info.Visible)
-            ChangeMode( eGAMEMODE.GM_TITLEMENU);
+        // Spaceキーが押下げられたか？ & 『メニューに戻る(BACK)』ボタンが表示中か
+        if ( Input.GetKey( KeyCode.Space) && getSpr("Btn_BACK").Info.Visible)
+        { ChangeMode( eGAMEMODE.GM_TITLEMENU); return; }
         
         //------- ListView
         if ( MasterServer.PollHostList().Length>0)
@@ -270,6 +270,9 @@ public class GM_LOBBY : GameMode
             wpe.setComment( wk.comment);
             pnl.setText( wpe);
             pnl.setVisibleAll( true);
+            // setText enables the button again: while in a party only its own panel connects.
+            if ( Network.peerType != NetworkPeerType.Disconnected && tohopoly.EntriedParty.PartyName != wk.gameName)
+                pnl.setConn( false);
             
             // 入室処理を行わないと本パネルの情報が設定されない
             // 入室人数が表示されないHostの情報を出さなければいけない

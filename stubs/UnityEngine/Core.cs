@@ -85,7 +85,7 @@ namespace UnityEngine
 		}
 
 		// As the engine's serialiser does, a public field of a [Serializable] class type that is
-		// null is given a new instance.
+		// null is given a new instance, whose null strings are empty.
 		static void FillSerializableFields(object c)
 		{
 			foreach (FieldInfo f in c.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance))
@@ -95,7 +95,10 @@ namespace UnityEngine
 					&& t != typeof(string) && !t.IsArray && t.GetConstructor(Type.EmptyTypes) != null
 					&& t.GetCustomAttribute<SerializableAttribute>(false) != null)
 				{
-					f.SetValue(c, Activator.CreateInstance(t));
+					object o = Activator.CreateInstance(t);
+					foreach (FieldInfo s in t.GetFields(BindingFlags.Public | BindingFlags.Instance))
+						if (s.FieldType == typeof(string) && s.GetValue(o) == null) s.SetValue(o, string.Empty);
+					f.SetValue(c, o);
 				}
 			}
 		}
