@@ -1,0 +1,166 @@
+using System;
+using System.IO;
+using Xunit;
+
+/// <summary>A free game whose first entry is the human, with the dice chosen by the debug keys.</summary>
+public abstract class FreeGameTest : HostTest
+{
+	protected PlayerInfo P(int i) { return (PlayerInfo)H.Game.gi.entryInfo[i]; }
+	protected AreaInfo A(int id) { return (AreaInfo)H.Game.gi.areaInfo[id]; }
+	protected int AreaOf(PlayerInfo p) { return H.Game.Cell[p.X + p.Y * 16]; }
+	protected bool Board { get { return H.Game.CurrentMode.thisMode == eGAMEMODE.GM_GAMEBOARD; } }
+
+	protected void Until(Func<bool> done, float seconds = 60)
+	{
+		for (float t = 0; t < seconds && !done(); t += Host.Step) H.Frame();
+		Assert.True(done());
+	}
+
+	// Entry 0 is made the human, so it moves first; debug mode lets the dice be chosen by key.
+	protected void FreeGame()
+	{
+		Directory.CreateDirectory(Dir);
+		File.WriteAllText(Path.Combine(Dir, "yuriyurarararayuruyuridaijiken.txt"), "");
+		Title();
+		H.Click("FreeGame");
+		Assert.Equal(eGAMEMODE.GM_CHARASELECT, H.Game.CurrentMode.thisMode);
+		H.Click("Btn_SEL");
+		H.Click("Btn_Random");
+		H.Click("Entry1");
+		H.Click("Btn_Start");
+		Until(() => Board && H.Find("DiceBtn").Info.Enabled);
+	}
+
+	// The area `steps` moves along the track from `id`, with no branch on the way.
+	protected int Ahead(int id, int steps)
+	{
+		for (int i = 0; i < steps; i++)
+		{
+			int c = Array.IndexOf(H.Game.Cell, (short)id), x = c % 16, y = c / 16;
+			switch ((int)A(id).Dir) { case 1: x--; break; case 2: y++; break; case 4: x++; break; default: y--; break; }
+			id = H.Game.Cell[x + y * 16];
+		}
+		return id;
+	}
+
+	protected void Place(PlayerInfo p, int id)
+	{
+		int c = Array.IndexOf(H.Game.Cell, (short)id);
+		p.X = (short)(c % 16);
+		p.Y = (short)(c / 16);
+	}
+
+	protected void Roll(int n)
+	{
+		Until(() => Board && H.Find("DiceBtn").Info.Enabled);
+		H.Key("Alpha" + n);
+		H.Click("DiceBtn");
+	}
+
+}
+
+public class FreeGameTests : FreeGameTest
+{
+	[Fact]
+	public void HumanRollMovesThePieceAndBuysFreeLand()
+	{
+		FreeGame();
+		PlayerInfo me = P(0);
+		Assert.Equal(0, me.User);
+		int home = AreaOf(me);
+		Assert.Equal(me.IncomePoint, home);
+		Assert.Equal(me.ID, A(home).Owner);
+		int power = me.MPower;
+		Roll(3);
+		Until(() => H.Game.CurrentMode.thisMode == eGAMEMODE.GM_YSENODLG);
+		int land = AreaOf(me);
+		Assert.Equal(Ahead(home, 3), land);
+		H.Click("Btn_YES");
+		Assert.Equal(me.ID, A(land).Owner);
+		Assert.True(me.MPower < power);
+	}
+
+}
+
+public class FreeGameRules : FreeGameTest
+{
+	[Fact]
+	public void ComputerMovesAndBuysOnItsOwn()
+	{
+		FreeGame();
+		Roll(3);
+		Until(() => H.Game.CurrentMode.thisMode == eGAMEMODE.GM_YSENODLG);
+		H.Click("Btn_NO");
+		PlayerInfo com = P(1);
+		com.AutoDice = false;
+		int target = Ahead(com.IncomePoint, 3);
+		H.Key("Alpha3");
+		Until(() => H.Game.gi.nowTurn == 2);
+		Assert.Equal(target, AreaOf(com));
+		Assert.Equal(com.ID, A(target).Owner);
+	}
+
+	[Fact]
+	public void BranchMovesAlongTheChosenArrow()
+	{
+		FreeGame();
+		int before = 0;
+		while (Ahead(before, 1) != 22) before++;
+		Place(P(0), before);
+		Roll(2);
+		Until(() => H.Game.CurrentMode.thisMode == eGAMEMODE.GM_ASKWHICH && H.Find("BtnRight") != null);
+		Assert.True(H.Game.CurrentMode.getSpr("BtnDown").Info.Enabled);
+		Assert.False(H.Game.CurrentMode.getSpr("BtnUp").Info.Enabled);
+		Assert.False(H.Game.CurrentMode.getSpr("BtnLeft").Info.Enabled);
+		H.Click("BtnRight");
+		int c = Array.IndexOf(H.Game.Cell, (short)22);
+		Assert.Equal(H.Game.Cell[c + 1], AreaOf(P(0)));
+	}
+
+	[Fact]
+	public void TollGoesToTheOwner()
+	{
+		FreeGame();
+		PlayerInfo me = P(0), owner = P(1);
+		A(Ahead(me.IncomePoint, 3)).Owner = owner.ID;
+		int mine = me.MPower, theirs = owner.MPower;
+		Roll(3);
+		Until(() => me.MPower != mine);
+		Assert.True(me.MPower < mine);
+		Assert.Equal(mine - me.MPower, owner.MPower - theirs);
+	}
+
+	[Fact]
+	public void LastPlayerLeftWinsAndReturnsToTitle()
+	{
+		FreeGame();
+		P(1).GoingToBealive = P(1).alive = false;
+		P(2).GoingToBealive = P(2).alive = false;
+		PlayerInfo last = P(3);
+		A(last.IncomePoint).Owner = 0;
+		A(Ahead(last.IncomePoint, 3)).Owner = P(0).ID;
+		A(Ahead(last.IncomePoint, 3)).Value = 6;
+		last.MPower = 0;
+		last.Mana = 0;
+		last.Left = 0;
+		last.AutoDice = false;
+		Roll(3);
+		Until(() => H.Game.CurrentMode.thisMode == eGAMEMODE.GM_YSENODLG);
+		H.Click("Btn_NO");
+		H.Key("Alpha3");
+		Until(() => H.Find("WinLbl") != null && H.Find("WinLbl").Info.X == (1024 - 512) / 2);
+		Until(() => H.Game.CurrentMode.thisMode == eGAMEMODE.GM_TITLEMENU);
+	}
+
+	[Fact]
+	public void SelectionOpensOnAnUnlockedCharacter()
+	{
+		Title();
+		H.Game.EnableSimple.Remove(5);
+		H.Game.EnableSimple.Insert(0, 5);
+		H.Click("FreeGame");
+		H.Click("Btn_SEL");
+		Assert.NotEqual(5, P(0).ID);
+		Assert.True(H.Game.getAchievement(P(0).ID));
+	}
+}
