@@ -428,12 +428,12 @@ public class GM_ADV : GameMode
 		// fname must start with three digits, or int.Parse throws.
 		int neighbor = int.Parse (fname.Substring (0, 3));
 		gameMgr.ReloadTexture (tex, fname);
+		sp.Texture = (Texture2D)gameMgr.SM.texCtrl.texlist [ tex ];
 		sp.Info.UW = sp.Texture.width;
 		sp.Info.VH = sp.Texture.height;
 		// Scales the loaded texture to the sprite's fixed display size.
 		sp.Info.scaleU = (float)sp.Info.Width / (float)sp.Info.UW;
 		sp.Info.scaleV = (float)sp.Info.Height / (float)sp.Info.VH;
-		sp.Texture = (Texture2D)gameMgr.SM.texCtrl.texlist [ tex ];
 		sp.Info.Visible = true;
 		// alpha is a percentage, so 50 sets each of red, green and blue to 0.5 and darkens the
 		// portrait without making it transparent.
@@ -449,10 +449,9 @@ public class GM_ADV : GameMode
 		Sprite sp = getSpr ( nmstd );
 		if ( sp == null )
 			return;
-		// The values are stored in Red, Blue, Green order.
 		sp.Info.Red = (float)(r / 255f);
-		sp.Info.Blue = (float)(g / 255f);
-		sp.Info.Green = (float)(b / 255f);
+		sp.Info.Green = (float)(g / 255f);
+		sp.Info.Blue = (float)(b / 255f);
 	}
 	
 	/// <summary>

@@ -257,6 +257,8 @@ public class GM_CHARASELECT : GameMode
 		getSpr("Btn_SEL").setEnabled(true);
 		tohopoly.gi.gameMode = 1;
 
+		// OnStart left nowPage on the free list; story pages index EnableStory, so start from 0.
+		nowPage = 0;
 		nowPage = getMainChara();
 		nowLPage = getLeftChara();
 		nowRPage = getRightChara();
