@@ -104,10 +104,11 @@ public class FreeGameRules : FreeGameTest
 	public void BranchMovesAlongTheChosenArrow()
 	{
 		FreeGame();
-		int before = 0;
+		int before = 0, start = 0;
 		while (Ahead(before, 1) != 22) before++;
-		Place(P(0), before);
-		Roll(2);
+		while (Ahead(start, 1) != before) start++;
+		Place(P(0), start);
+		Roll(3);
 		Until(() => H.Game.CurrentMode.thisMode == eGAMEMODE.GM_ASKWHICH && H.Find("BtnRight") != null);
 		Assert.True(H.Game.CurrentMode.getSpr("BtnDown").Info.Enabled);
 		Assert.False(H.Game.CurrentMode.getSpr("BtnUp").Info.Enabled);

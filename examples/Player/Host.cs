@@ -89,6 +89,8 @@ public class Host
 		Wait(seconds);
 		Input.SetMouseButton(0, false);
 		Frame();
+		// what the click started shows on the next frame
+		Frame();
 	}
 
 	public void Drag(string name, float dx, float dy)
