@@ -4393,6 +4393,16 @@ public class GM_GAMEBOARD : GameMode
     /// </summary>
     public void LoadGameOperate()
     {
+        // ユーザを探す: a load from the board's system menu replaces the players too, so the
+        // human is found again here, before the cells are drawn for it.
+        for (int i = 0; i < GI.entryInfo.Count; i++)
+        {
+            if (((PlayerInfo)GI.entryInfo[i]).User == (int)ePLAYERTYPE.LOCALPLAYER)
+            {
+                userPlayer = (PlayerInfo)GI.entryInfo[i];
+            }
+        }
+
         // A save made during a script resumes at that script line. Otherwise the view is centered
         // on the player whose turn it is.
         if (tohopoly.gi.advLine > 0)

@@ -86,6 +86,10 @@ public class GM_SAVELOAD : GameMode
 					RemoveMode (0);
 					break;
 				}
+			} else {
+				// Closing the dialog enabled every sprite of this screen again, so the page is
+				// set up again: in load mode the empty slots are disabled once more.
+				UpdatePage();
 			}
 		}
 	}
