@@ -86,6 +86,7 @@ public class TextureCtrl {
 				int bytesize = (int)fs.Length;
 				byte[] bytes = new byte[ bytesize ];
 				fs.Read(bytes, 0, bytesize);
+				fs.Close();
 				
 				Texture2D tex = new Texture2D(w,h);
 				tex.LoadImage(bytes);
