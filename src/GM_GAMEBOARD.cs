@@ -3117,9 +3117,7 @@ public class GM_GAMEBOARD : GameMode
         // ユーザのアクション入力待ちの場合のみ、処理がある
         if (tohopoly.gi.stat == eGameStatus.WaitCommand)
         {
-            // Looks up the item in the user's own slots, while the effect applies to the player
-            // whose turn it is. Computers call this with their own index.
-            int i = userPlayer.item[n];
+            int i = info.item[n];
             switch (i)
             {
                 // 陰陽玉
@@ -4034,7 +4032,7 @@ public class GM_GAMEBOARD : GameMode
             Debug.Log("ComItemUse お札");
             int wx = info.X;
             int wy = info.Y;
-            for (int m = 0; m < 12; m++)
+            for (int m = 0; m < b.Count; m++)
             {
                 AreaInfo ainfo = getAreaInfo(wx, wy);
                 if (ainfo.item != 0)
@@ -4439,6 +4437,9 @@ public class GM_GAMEBOARD : GameMode
         {
             #region 交渉モード
             case eGAMEMODE.GM_NEGO:
+                // The power set on the negotiation screen comes back to the board's trade.
+                trdMP1 = ((GM_NEGO)gameMgr.GetMode(eGAMEMODE.GM_NEGO)).price1;
+                trdMP2 = ((GM_NEGO)gameMgr.GetMode(eGAMEMODE.GM_NEGO)).price2;
                 switch (gameMgr.returnValue.Value)
                 {
                     // キャンセル
@@ -4704,7 +4705,7 @@ public class GM_GAMEBOARD : GameMode
                                     if (ainfo.Owner > 0)
                                     {
                                         PlayerInfo pinfo = getPlayerFromCharaID(ainfo.Owner);
-                                        info.MPower -= (short)(pinfo.MPower / 10);
+                                        pinfo.MPower -= (short)(pinfo.MPower / 10);
                                         drawEffect(pinfo.X, pinfo.Y, 2);
                                     }
                                 }
@@ -4823,12 +4824,12 @@ public class GM_GAMEBOARD : GameMode
                         tohopoly.gi.stat = eGameStatus.SelectArea;
                         alwaysText = "地鎮する土地を選んでください。";
                         getSpr("PopupBtn").Info.Visible = true;
+                        AreaSelectMode = 0;
                         break;
                     // 破壊する地域を教えて
                     case eGameStatus.MsgSelectStreet:
                         tohopoly.gi.stat = eGameStatus.SelectStreet;
                         alwaysText = "地域を選んでください。";
-                        AreaSelectMode = 0;
                         break;
                     // 交渉OK
                     case eGameStatus.NegoMsgAccept:
@@ -4854,6 +4855,7 @@ public class GM_GAMEBOARD : GameMode
                         // from COM_ThinkStartTrade stay.
                         trd1 = tohopoly.getLocalPlayerInfo().ID;
                         trdMP1 = 0;
+                        tohopoly.bTradeEdit = false;
 
                         ((GM_NEGO)gameMgr.CurrentMode).setPropose(trd1, trdA1, trdMP1, trd2, trdA2, trdMP2);
                         alwaysPopup = false;

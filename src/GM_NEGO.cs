@@ -11,7 +11,8 @@ public class GM_NEGO : GameMode {
 	private TOHOPOLY	tohopoly;
 
 	bool	bProposed;
-	int		pl1, pl2, price1, price2, givMax, takMax;
+	int		pl1, pl2, givMax, takMax;
+	public int	price1, price2;
 	ArrayList	araID1 = new ArrayList();
     ArrayList	araID2 = new ArrayList();
 
@@ -25,12 +26,14 @@ public class GM_NEGO : GameMode {
 
 	public override void OnUpdate() {
 		if (Input.GetKey(KeyCode.Space)) {
-			if (getSpr("Btn_OK").Info.Visible) {
+			if (getSpr("BTN_OK").Info.Visible) {
+				gameMgr.returnValue.Value = 1;
 				RemoveMode();
 			}
 		}
 		if (Input.GetKey(KeyCode.Escape)) {
-			if (getSpr("Btn_OK").Info.Visible) {
+			if (getSpr("BTN_OK").Info.Visible) {
+				gameMgr.returnValue.Value = 0;
 				RemoveMode();
 			}
 		}
@@ -119,6 +122,7 @@ public class GM_NEGO : GameMode {
 				getSpr("BTN_OK").Info.Visible = true;
 			} else {
 				getSpr("BTN_OFFER").Info.Visible = true;
+				getSpr("BTN_OFFER").setEnabled(true);
 				getSpr("BTN_OK").Info.Visible = false;
 			}
 		} else {
@@ -249,7 +253,7 @@ public class GM_NEGO : GameMode {
 				cnt++;
 			}
 			if (cnt < 4) {
-				getSpr("TAKE_1").Info.X = getSpr("GIVE_LAND" + (cnt+1).ToString()).Info.X;
+				getSpr("TAKE_1").Info.X = getSpr("TAKE_LAND" + (cnt+1).ToString()).Info.X;
 				getSpr("TAKE_1").Info.Visible = true;
 			} else {
 				getSpr("TAKE_1").Info.Visible = false;
@@ -301,5 +305,6 @@ public class GM_NEGO : GameMode {
         araID2	= new ArrayList();
         price1	= 0;
         price2	= 0;
+        takMax	= 0;
 	}
 }
