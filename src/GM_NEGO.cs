@@ -217,8 +217,8 @@ public class GM_NEGO : GameMode {
 			getSpr("GIVE_TXT").Info.setColor(new Color(0, 0, 0));
 			getSpr("GIVE_TXT").Info.Visible = true;
 			givMax = tohopoly.getPlayerInfo(pl1).MPower;
-			// This divides by MPower, so a player with zero MPower cannot be displayed here.
-			getSpr("GIVE_PWRBAR").Info.Width	= (100 * givMP / givMax); 
+			// A player with no power shows an empty bar.
+			getSpr("GIVE_PWRBAR").Info.Width	= (givMax == 0) ? 0 : (100 * givMP / givMax); 
 			getSpr("GIVE_PWRBAR").Info.Visible	= true;
 			getSpr("GIVE_PWRBG").Info.Visible 	= true;
 			getSpr("GIVE_PWR").Info.Text		= givMP.ToString();
@@ -266,7 +266,7 @@ public class GM_NEGO : GameMode {
 			getSpr("TAKE_TXT").Info.setColor(new Color(0, 0, 0));
 			getSpr("TAKE_TXT").Info.Visible = true;
 			takMax = tohopoly.getPlayerInfo(pl2).MPower;
-			getSpr("TAKE_PWRBAR").Info.Width	= (100 * takMP / takMax); 
+			getSpr("TAKE_PWRBAR").Info.Width	= (takMax == 0) ? 0 : (100 * takMP / takMax); 
 			getSpr("TAKE_PWRBAR").Info.Visible	= true;
 			getSpr("TAKE_PWRBG").Info.Visible 	= true;
 			getSpr("TAKE_PWR").Info.Text		= takMP.ToString();

@@ -184,6 +184,7 @@ public class BoardExtrasRuleTests : BoardBase
 		Place(0, 1);
 		Roll(4);
 		Until(() => Mode == eGAMEMODE.GM_OKDLG && Text("DLG_TEXT") == "新しい交渉提案があります。");
+		P(0).MPower = 0;   // a human with no power can still be offered a trade
 		H.Click("Btn_OK");
 		Assert.Equal(eGAMEMODE.GM_NEGO, Mode);
 		Assert.Null(H.Find("BTN_OFFER"));

@@ -3,32 +3,14 @@ using System.IO;
 using Xunit;
 
 /// <summary>A free game whose first entry is the human, with the dice chosen by the debug keys.</summary>
-public abstract class FreeGameTest : HostTest
+public abstract class FreeGameTest : BoardBase
 {
-	protected PlayerInfo P(int i) { return (PlayerInfo)H.Game.gi.entryInfo[i]; }
-	protected AreaInfo A(int id) { return (AreaInfo)H.Game.gi.areaInfo[id]; }
 	protected int AreaOf(PlayerInfo p) { return H.Game.Cell[p.X + p.Y * 16]; }
-	protected bool Board { get { return H.Game.CurrentMode.thisMode == eGAMEMODE.GM_GAMEBOARD; } }
 
-	protected void Until(Func<bool> done, float seconds = 60)
+	protected void WaitFor(Func<bool> done, float seconds = 60)
 	{
 		for (float t = 0; t < seconds && !done(); t += Host.Step) H.Frame();
 		Assert.True(done());
-	}
-
-	// Entry 0 is made the human, so it moves first; debug mode lets the dice be chosen by key.
-	protected void FreeGame()
-	{
-		Directory.CreateDirectory(Dir);
-		File.WriteAllText(Path.Combine(Dir, "yuriyurarararayuruyuridaijiken.txt"), "");
-		Title();
-		H.Click("FreeGame");
-		Assert.Equal(eGAMEMODE.GM_CHARASELECT, H.Game.CurrentMode.thisMode);
-		H.Click("Btn_SEL");
-		H.Click("Btn_Random");
-		H.Click("Entry1");
-		H.Click("Btn_Start");
-		Until(() => Board && H.Find("DiceBtn").Info.Enabled);
 	}
 
 	// The area `steps` moves along the track from `id`, with no branch on the way.
@@ -42,21 +24,6 @@ public abstract class FreeGameTest : HostTest
 		}
 		return id;
 	}
-
-	protected void Place(PlayerInfo p, int id)
-	{
-		int c = Array.IndexOf(H.Game.Cell, (short)id);
-		p.X = (short)(c % 16);
-		p.Y = (short)(c / 16);
-	}
-
-	protected void Roll(int n)
-	{
-		Until(() => Board && H.Find("DiceBtn").Info.Enabled);
-		H.Key("Alpha" + n);
-		H.Click("DiceBtn");
-	}
-
 }
 
 public class FreeGameTests : FreeGameTest
@@ -64,7 +31,7 @@ public class FreeGameTests : FreeGameTest
 	[Fact]
 	public void HumanRollMovesThePieceAndBuysFreeLand()
 	{
-		FreeGame();
+		Board();
 		PlayerInfo me = P(0);
 		Assert.Equal(0, me.User);
 		int home = AreaOf(me);
@@ -72,7 +39,7 @@ public class FreeGameTests : FreeGameTest
 		Assert.Equal(me.ID, A(home).Owner);
 		int power = me.MPower;
 		Roll(3);
-		Until(() => H.Game.CurrentMode.thisMode == eGAMEMODE.GM_YSENODLG);
+		WaitFor(() => H.Game.CurrentMode.thisMode == eGAMEMODE.GM_YSENODLG);
 		int land = AreaOf(me);
 		Assert.Equal(Ahead(home, 3), land);
 		H.Click("Btn_YES");
@@ -87,15 +54,15 @@ public class FreeGameRules : FreeGameTest
 	[Fact]
 	public void ComputerMovesAndBuysOnItsOwn()
 	{
-		FreeGame();
+		Board();
 		Roll(3);
-		Until(() => H.Game.CurrentMode.thisMode == eGAMEMODE.GM_YSENODLG);
+		WaitFor(() => H.Game.CurrentMode.thisMode == eGAMEMODE.GM_YSENODLG);
 		H.Click("Btn_NO");
 		PlayerInfo com = P(1);
 		com.AutoDice = false;
 		int target = Ahead(com.IncomePoint, 3);
 		H.Key("Alpha3");
-		Until(() => H.Game.gi.nowTurn == 2);
+		WaitFor(() => H.Game.gi.nowTurn == 2);
 		Assert.Equal(target, AreaOf(com));
 		Assert.Equal(com.ID, A(target).Owner);
 	}
@@ -103,13 +70,13 @@ public class FreeGameRules : FreeGameTest
 	[Fact]
 	public void BranchMovesAlongTheChosenArrow()
 	{
-		FreeGame();
+		Board();
 		int before = 0, start = 0;
 		while (Ahead(before, 1) != 22) before++;
 		while (Ahead(start, 1) != before) start++;
-		Place(P(0), start);
+		Place(0, start);
 		Roll(3);
-		Until(() => H.Game.CurrentMode.thisMode == eGAMEMODE.GM_ASKWHICH && H.Find("BtnRight") != null);
+		WaitFor(() => H.Game.CurrentMode.thisMode == eGAMEMODE.GM_ASKWHICH && H.Find("BtnRight") != null);
 		Assert.True(H.Game.CurrentMode.getSpr("BtnDown").Info.Enabled);
 		Assert.False(H.Game.CurrentMode.getSpr("BtnUp").Info.Enabled);
 		Assert.False(H.Game.CurrentMode.getSpr("BtnLeft").Info.Enabled);
@@ -121,12 +88,12 @@ public class FreeGameRules : FreeGameTest
 	[Fact]
 	public void TollGoesToTheOwner()
 	{
-		FreeGame();
+		Board();
 		PlayerInfo me = P(0), owner = P(1);
 		A(Ahead(me.IncomePoint, 3)).Owner = owner.ID;
 		int mine = me.MPower, theirs = owner.MPower;
 		Roll(3);
-		Until(() => me.MPower != mine);
+		WaitFor(() => me.MPower != mine);
 		Assert.True(me.MPower < mine);
 		Assert.Equal(mine - me.MPower, owner.MPower - theirs);
 	}
@@ -134,7 +101,7 @@ public class FreeGameRules : FreeGameTest
 	[Fact]
 	public void LastPlayerLeftWinsAndReturnsToTitle()
 	{
-		FreeGame();
+		Board();
 		P(1).GoingToBealive = P(1).alive = false;
 		P(2).GoingToBealive = P(2).alive = false;
 		PlayerInfo last = P(3);
@@ -146,11 +113,11 @@ public class FreeGameRules : FreeGameTest
 		last.Left = 0;
 		last.AutoDice = false;
 		Roll(3);
-		Until(() => H.Game.CurrentMode.thisMode == eGAMEMODE.GM_YSENODLG);
+		WaitFor(() => H.Game.CurrentMode.thisMode == eGAMEMODE.GM_YSENODLG);
 		H.Click("Btn_NO");
 		H.Key("Alpha3");
-		Until(() => H.Find("WinLbl") != null && H.Find("WinLbl").Info.X == (1024 - 512) / 2);
-		Until(() => H.Game.CurrentMode.thisMode == eGAMEMODE.GM_TITLEMENU);
+		WaitFor(() => H.Find("WinLbl") != null && H.Find("WinLbl").Info.X == (1024 - 512) / 2);
+		WaitFor(() => H.Game.CurrentMode.thisMode == eGAMEMODE.GM_TITLEMENU);
 	}
 
 	[Fact]
