@@ -64,7 +64,10 @@ public class GM_LOBBY : GameMode
         
         // Spaceキーが押下げられたか？ & 『メニューに戻る(BACK)』ボタンが表示中か
         if ( Input.GetKey( KeyCode.Space) && getSpr("Btn_BACK").Info.Visible)
-        { ChangeMode( eGAMEMODE.GM_TITLEMENU); return; }
+        {
+            ChangeMode( eGAMEMODE.GM_TITLEMENU);
+            return;
+        }
         
         //------- ListView
         if ( MasterServer.PollHostList().Length>0)
