@@ -19,14 +19,14 @@ namespace Twitter
 			RequestTokenResponse response = new RequestTokenResponse();
 			response.Token = Guid.NewGuid().ToString("N");
 			response.TokenSecret = Guid.NewGuid().ToString("N");
-			lock (issuedPins) issuedPins[response.Token] = rng.Next(1000000, 10000000).ToString();
+			issuedPins[response.Token] = rng.Next(1000000, 10000000).ToString();
 			callback(true, response);
 		}
 
 		public static void OpenAuthorizationPage(string requestToken)
 		{
 			string pin;
-			lock (issuedPins) issuedPins.TryGetValue(requestToken, out pin);
+			issuedPins.TryGetValue(requestToken, out pin);
 			Debug.Log("Authorization page: https://account.example/oauth/authorize?oauth_token=" + requestToken);
 			Debug.Log("PIN: " + pin);
 		}
@@ -36,13 +36,13 @@ namespace Twitter
 			yield return null;
 			string issued;
 			bool ok;
-			lock (issuedPins) ok = requestToken != null && issuedPins.TryGetValue(requestToken, out issued) && issued == pin;
+			ok = requestToken != null && issuedPins.TryGetValue(requestToken, out issued) && issued == pin;
 			if (!ok)
 			{
 				callback(false, null);
 				yield break;
 			}
-			lock (issuedPins) issuedPins.Remove(requestToken);
+			issuedPins.Remove(requestToken);
 			AccessTokenResponse response = new AccessTokenResponse();
 			response.Token = Guid.NewGuid().ToString("N");
 			response.TokenSecret = Guid.NewGuid().ToString("N");

@@ -230,11 +230,14 @@ namespace UnityEngine
 			get
 			{
 				if (persistent == null)
-					persistent = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "TOHOPOLY");
-				Directory.CreateDirectory(persistent);
+					persistentDataPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "TOHOPOLY");
 				return persistent;
 			}
-			set { persistent = value; }
+			set
+			{
+				persistent = value;
+				Directory.CreateDirectory(value);
+			}
 		}
 
 		public static bool isEditor { get { return false; } }

@@ -69,7 +69,6 @@ namespace UnityEngine
 		{
 			this.name = name;
 			transform = AddComponent<Transform>();
-			Engine.objects.Add(this);
 		}
 
 		public GameObject gameObject { get { return this; } }
@@ -122,7 +121,6 @@ namespace UnityEngine
 		{
 			base.DestroyNow();
 			foreach (Component c in components) c.DestroyNow();
-			Engine.objects.Remove(this);
 		}
 	}
 
@@ -215,22 +213,31 @@ namespace UnityEngine
 			invokes.Clear();
 		}
 
+		static readonly Dictionary<KeyValuePair<Type, string>, MethodInfo> found = new Dictionary<KeyValuePair<Type, string>, MethodInfo>();
+
+		// private methods of a base class are found too, as the engine does; looked up once a type
+		static MethodInfo Find(Type type, string method)
+		{
+			KeyValuePair<Type, string> key = new KeyValuePair<Type, string>(type, method);
+			MethodInfo m;
+			if (found.TryGetValue(key, out m)) return m;
+			for (Type t = type; t != typeof(MonoBehaviour) && m == null; t = t.BaseType)
+				m = t.GetMethod(method, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly);
+			found[key] = m;
+			return m;
+		}
+
 		internal void Call(string method, params object[] args)
 		{
-			// private methods of a base class are found too, as the engine does
-			for (Type t = GetType(); t != typeof(MonoBehaviour); t = t.BaseType)
+			MethodInfo m = Find(GetType(), method);
+			if (m == null) return;
+			try
 			{
-				MethodInfo m = t.GetMethod(method, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly);
-				if (m == null) continue;
-				try
-				{
-					m.Invoke(this, m.GetParameters().Length == 0 ? null : args);
-				}
-				catch (TargetInvocationException e)
-				{
-					System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw();
-				}
-				return;
+				m.Invoke(this, m.GetParameters().Length == 0 ? null : args);
+			}
+			catch (TargetInvocationException e)
+			{
+				System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw();
 			}
 		}
 	}
@@ -241,7 +248,6 @@ namespace UnityEngine
 	/// </summary>
 	public static class Engine
 	{
-		internal static readonly List<GameObject> objects = new List<GameObject>();
 		internal static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
 		internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
 		static readonly List<KeyValuePair<Object, float>> toDestroy = new List<KeyValuePair<Object, float>>();
@@ -253,7 +259,6 @@ namespace UnityEngine
 		/// <summary>Empties the scene, the clock and the input, for a new start in the same process.</summary>
 		public static void Reset()
 		{
-			objects.Clear();
 			behaviours.Clear();
 			coroutines.Clear();
 			toDestroy.Clear();
@@ -294,11 +299,9 @@ namespace UnityEngine
 			foreach (Coroutine c in coroutines.ToArray())
 				if (!c.done && Ready(c)) Advance(c);
 			coroutines.RemoveAll(c => c.done);
-			foreach (Action a in nextFrame.ToArray())
-			{
-				nextFrame.Remove(a);
-				a();
-			}
+			Action[] due = nextFrame.ToArray();
+			nextFrame.Clear();
+			foreach (Action a in due) a();
 			foreach (MonoBehaviour b in behaviours.ToArray())
 				if (!b.destroyed) b.Call("OnGUI");
 			foreach (KeyValuePair<Object, float> d in toDestroy.ToArray())
