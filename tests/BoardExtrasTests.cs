@@ -6,7 +6,6 @@ using Xunit;
 /// <summary>A free game in debug mode (forced dice) with entry 0 the human, on its first turn.</summary>
 public abstract class BoardBase : HostTest
 {
-	protected eGAMEMODE Mode { get { return H.Game.CurrentMode.thisMode; } }
 	protected PlayerInfo P(int e) { return (PlayerInfo)H.Game.gi.entryInfo[e]; }
 	protected AreaInfo A(int id) { return (AreaInfo)H.Game.gi.areaInfo[id]; }
 	protected int Home(int e) { return H.Game.Cell[P(e).StartX + P(e).StartY * 16]; }
@@ -15,8 +14,7 @@ public abstract class BoardBase : HostTest
 
 	protected void Board()
 	{
-		Directory.CreateDirectory(Dir);
-		File.WriteAllText(Path.Combine(Dir, "yuriyurarararayuruyuridaijiken.txt"), "");
+		DebugMode();
 		Title();
 		foreach (string b in new[] { "FreeGame", "Btn_SEL", "Btn_Random", "Entry1", "Btn_Start" }) H.Click(b);
 		H.Wait(2);

@@ -3,17 +3,14 @@ using Xunit;
 
 public abstract class ConfigBase : HostTest
 {
-	protected eGAMEMODE Mode() { return H.Game.CurrentMode.thisMode; }
-
 	/// <summary>Title, Config in debug mode, Chirno held: the code entry.</summary>
 	protected void OpenEntry()
 	{
-		Directory.CreateDirectory(Dir);
-		File.WriteAllText(Path.Combine(Dir, "yuriyurarararayuruyuridaijiken.txt"), "");
+		DebugMode();
 		Title();
 		H.Click("Config");
 		H.Click("Chirno", 1.2f);
-		Assert.Equal(eGAMEMODE.GM_REDIST, Mode());
+		Assert.Equal(eGAMEMODE.GM_REDIST, Mode);
 	}
 }
 
@@ -29,7 +26,7 @@ public class ConfigTests : ConfigBase
 		int after = H.Game.sysInfo.BGM_Volume;
 		Assert.True(after > before);
 		H.Click("Btn_OK");
-		Assert.Equal(eGAMEMODE.GM_TITLEMENU, Mode());
+		Assert.Equal(eGAMEMODE.GM_TITLEMENU, Mode);
 
 		Title();
 		Assert.Equal(after, H.Game.sysInfo.BGM_Volume);
@@ -37,7 +34,7 @@ public class ConfigTests : ConfigBase
 		Sprite bg = H.Find("SliderBG_BGM"), knob = H.Find("Slider_BGM");
 		Assert.Equal(bg.Info.X + (bg.Info.Width - knob.Info.Width) * after / 10, knob.Info.X);
 		H.Key("Escape");
-		Assert.Equal(eGAMEMODE.GM_TITLEMENU, Mode());
+		Assert.Equal(eGAMEMODE.GM_TITLEMENU, Mode);
 	}
 
 	[Fact]
@@ -48,10 +45,10 @@ public class ConfigTests : ConfigBase
 		H.Type("ABCD-1234");
 		H.Click("Btn_ICEOK");
 		H.Wait(0.5f);
-		Assert.Equal(eGAMEMODE.GM_OKDLG, Mode());
+		Assert.Equal(eGAMEMODE.GM_OKDLG, Mode);
 		Assert.Equal("コードが違うようです……", H.Find("DLG_TEXT").Info.Text);
 		H.Click("Btn_OK");
-		Assert.Equal(eGAMEMODE.GM_CONFIG, Mode());
+		Assert.Equal(eGAMEMODE.GM_CONFIG, Mode);
 		Assert.Null(H.Find("Btn_ICEOK"));
 	}
 
@@ -69,7 +66,7 @@ public class ConfigTests : ConfigBase
 		Assert.Equal(8, t.NowPage);
 		Assert.NotNull(H.Find("Btn_Next"));
 		H.Click("Btn_Title");
-		Assert.Equal(eGAMEMODE.GM_TITLEMENU, Mode());
+		Assert.Equal(eGAMEMODE.GM_TITLEMENU, Mode);
 	}
 
 	/// <summary>The rules the jobs rest on.</summary>
@@ -81,7 +78,7 @@ public class ConfigTests : ConfigBase
 			OpenEntry();
 			H.Click("Btn_ICEOK");
 			H.Wait(0.5f);
-			Assert.Equal(eGAMEMODE.GM_CONFIG, Mode());
+			Assert.Equal(eGAMEMODE.GM_CONFIG, Mode);
 			Assert.Null(H.Find("Btn_ICEOK"));
 		}
 

@@ -7,12 +7,6 @@ public abstract class FreeGameTest : BoardBase
 {
 	protected int AreaOf(PlayerInfo p) { return H.Game.Cell[p.X + p.Y * 16]; }
 
-	protected void WaitFor(Func<bool> done, float seconds = 60)
-	{
-		for (float t = 0; t < seconds && !done(); t += Host.Step) H.Frame();
-		Assert.True(done());
-	}
-
 	// The area `steps` moves along the track from `id`, with no branch on the way.
 	protected int Ahead(int id, int steps)
 	{
@@ -39,7 +33,7 @@ public class FreeGameTests : FreeGameTest
 		Assert.Equal(me.ID, A(home).Owner);
 		int power = me.MPower;
 		Roll(3);
-		WaitFor(() => H.Game.CurrentMode.thisMode == eGAMEMODE.GM_YSENODLG);
+		WaitFor(() => Mode == eGAMEMODE.GM_YSENODLG);
 		int land = AreaOf(me);
 		Assert.Equal(Ahead(home, 3), land);
 		H.Click("Btn_YES");
@@ -56,7 +50,7 @@ public class FreeGameRules : FreeGameTest
 	{
 		Board();
 		Roll(3);
-		WaitFor(() => H.Game.CurrentMode.thisMode == eGAMEMODE.GM_YSENODLG);
+		WaitFor(() => Mode == eGAMEMODE.GM_YSENODLG);
 		H.Click("Btn_NO");
 		PlayerInfo com = P(1);
 		com.AutoDice = false;
@@ -76,7 +70,7 @@ public class FreeGameRules : FreeGameTest
 		while (Ahead(start, 1) != before) start++;
 		Place(0, start);
 		Roll(3);
-		WaitFor(() => H.Game.CurrentMode.thisMode == eGAMEMODE.GM_ASKWHICH && H.Find("BtnRight") != null);
+		WaitFor(() => Mode == eGAMEMODE.GM_ASKWHICH && H.Find("BtnRight") != null);
 		Assert.True(H.Game.CurrentMode.getSpr("BtnDown").Info.Enabled);
 		Assert.False(H.Game.CurrentMode.getSpr("BtnUp").Info.Enabled);
 		Assert.False(H.Game.CurrentMode.getSpr("BtnLeft").Info.Enabled);
@@ -113,11 +107,11 @@ public class FreeGameRules : FreeGameTest
 		last.Left = 0;
 		last.AutoDice = false;
 		Roll(3);
-		WaitFor(() => H.Game.CurrentMode.thisMode == eGAMEMODE.GM_YSENODLG);
+		WaitFor(() => Mode == eGAMEMODE.GM_YSENODLG);
 		H.Click("Btn_NO");
 		H.Key("Alpha3");
 		WaitFor(() => H.Find("WinLbl") != null && H.Find("WinLbl").Info.X == (1024 - 512) / 2);
-		WaitFor(() => H.Game.CurrentMode.thisMode == eGAMEMODE.GM_TITLEMENU);
+		WaitFor(() => Mode == eGAMEMODE.GM_TITLEMENU);
 	}
 
 	[Fact]

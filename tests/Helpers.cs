@@ -25,6 +25,22 @@ public abstract class HostTest : IDisposable
 		return H;
 	}
 
+	protected eGAMEMODE Mode { get { return H.Game.CurrentMode.thisMode; } }
+
+	/// <summary>Debug mode: the game's own switch file in the data folder.</summary>
+	protected void DebugMode()
+	{
+		Directory.CreateDirectory(Dir);
+		File.WriteAllText(Path.Combine(Dir, "yuriyurarararayuruyuridaijiken.txt"), "");
+	}
+
+	/// <summary>Runs frames until the condition holds, at most `seconds` of game time.</summary>
+	protected void WaitFor(Func<bool> done, float seconds = 60)
+	{
+		for (float t = 0; t < seconds && !done(); t += Host.Step) H.Frame();
+		Assert.True(done());
+	}
+
 	public void Dispose()
 	{
 		try { Directory.Delete(Dir, true); } catch (IOException) {}

@@ -4,14 +4,12 @@ using Xunit;
 
 public abstract class SaveLoadBase : HostTest
 {
-	protected eGAMEMODE Mode() { return H.Game.CurrentMode.thisMode; }
 	protected PlayerInfo Human() { foreach (PlayerInfo p in H.Game.gi.entryInfo) if (p.User == 0) return p; return null; }
 
 	/// <summary>A free game in debug mode, entry 0 the human, waiting for its command.</summary>
 	protected void Board()
 	{
-		Directory.CreateDirectory(Dir);
-		File.WriteAllText(Path.Combine(Dir, "yuriyurarararayuruyuridaijiken.txt"), "");
+		DebugMode();
 		Title();
 		H.Click("FreeGame"); H.Click("Btn_SEL"); H.Click("Btn_Random"); H.Click("Entry1"); H.Click("Btn_Start");
 		Ready();
@@ -20,7 +18,7 @@ public abstract class SaveLoadBase : HostTest
 	/// <summary>Runs until the human may open the system menu.</summary>
 	protected void Ready()
 	{
-		for (int i = 0; i < 100 && !(Mode() == eGAMEMODE.GM_GAMEBOARD && H.Game.gi.stat == eGameStatus.WaitCommand && H.Find("Btn_Title") != null); i++) H.Wait(0.25f);
+		for (int i = 0; i < 100 && !(Mode == eGAMEMODE.GM_GAMEBOARD && H.Game.gi.stat == eGameStatus.WaitCommand && H.Find("Btn_Title") != null); i++) H.Wait(0.25f);
 		Assert.NotNull(H.Find("Btn_Title"));
 	}
 
@@ -51,10 +49,10 @@ public abstract class SaveLoadBase : HostTest
 	{
 		H.Click("Btn_Title");
 		H.Wait(0.2f);
-		Assert.Equal(eGAMEMODE.GM_SYSDLG, Mode());
+		Assert.Equal(eGAMEMODE.GM_SYSDLG, Mode);
 		Assert.True(File.Exists(Path.Combine(Dir, "TohoSave", "temp.")));
 		H.Click(button);
-		Assert.Equal(eGAMEMODE.GM_SAVELOAD, Mode());
+		Assert.Equal(eGAMEMODE.GM_SAVELOAD, Mode);
 	}
 
 	/// <summary>Chooses the slot, Done, and checks the question.</summary>
@@ -78,23 +76,23 @@ public class SaveLoadTests : SaveLoadBase
 		Assert.Equal(H.Game.langMsg[30].Japanese, H.Find("Caption3").Info.Text);
 		Ask(3, "保存しますか？");
 		H.Click("Btn_YES");
-		Assert.Equal(eGAMEMODE.GM_GAMEBOARD, Mode());
+		Assert.Equal(eGAMEMODE.GM_GAMEBOARD, Mode);
 		Assert.True(File.Exists(Path.Combine(Dir, "TohoSave", "Save02")));
 		Assert.True(File.Exists(Path.Combine(Dir, "TohoSave", "Thumb02.")));
 
 		Change(2);
 		Assert.NotEqual(saved, State());
 		H.Click("Btn_Title"); H.Wait(0.2f); H.Click("Btn_TITLE"); H.Click("Btn_YES"); H.Wait(1);
-		Assert.Equal(eGAMEMODE.GM_TITLEMENU, Mode());
+		Assert.Equal(eGAMEMODE.GM_TITLEMENU, Mode);
 
 		H.Click("LoadGame");
-		Assert.Equal(eGAMEMODE.GM_SAVELOAD, Mode());
+		Assert.Equal(eGAMEMODE.GM_SAVELOAD, Mode);
 		Assert.NotEqual(H.Game.langMsg[30].Japanese, H.Find("Caption3").Info.Text);
 		Assert.Equal(1024, H.Find("Thumb3").Texture.width);
 		Ask(3, "ロードしますか？");
 		H.Click("Btn_YES");
 		H.Wait(0.5f);
-		Assert.Equal(eGAMEMODE.GM_GAMEBOARD, Mode());
+		Assert.Equal(eGAMEMODE.GM_GAMEBOARD, Mode);
 		Assert.Equal(saved, State());
 	}
 
@@ -114,7 +112,7 @@ public class SaveLoadTests : SaveLoadBase
 			Menu("Btn_SAVE");
 			Ask(1, "上書きしますか？");
 			H.Click("Btn_NO");
-			Assert.Equal(eGAMEMODE.GM_SAVELOAD, Mode());
+			Assert.Equal(eGAMEMODE.GM_SAVELOAD, Mode);
 			Assert.Equal(first, File.ReadAllText(file));
 			H.Click("Done");
 			H.Click("Btn_YES");
@@ -157,7 +155,7 @@ public class SaveLoadTests : SaveLoadBase
 			H.Click("Btn_LOAD");
 			Ask(1, "ロードしますか？");
 			H.Click("Btn_YES");
-			Assert.Equal(eGAMEMODE.GM_GAMEBOARD, Mode());
+			Assert.Equal(eGAMEMODE.GM_GAMEBOARD, Mode);
 			Assert.Equal(saved, State());
 
 			// The human's purchase is charged to the loaded human.

@@ -5,14 +5,6 @@ using Xunit;
 
 public class StoryTests : HostTest
 {
-	void Until(Func<bool> done, float seconds = 30)
-	{
-		for (float t = 0; t < seconds && !done(); t += Host.Step) H.Frame();
-		Assert.True(done());
-	}
-
-	eGAMEMODE Mode { get { return H.Game.CurrentMode.thisMode; } }
-
 	[Fact]
 	public void StoryGamePlaysItsScenesOnTheBoard()
 	{
@@ -25,7 +17,7 @@ public class StoryTests : HostTest
 			Assert.Equal(p.ID == 1 ? 0 : 1, p.User);
 		H.Click("Btn_Start");
 
-		Until(() => Mode == eGAMEMODE.GM_ADV && H.Find("Msg") != null);
+		WaitFor(() => Mode == eGAMEMODE.GM_ADV && H.Find("Msg") != null, 30);
 		Assert.Equal("霊夢 ", H.Find("NameLabel").Info.Text);
 		string msg = H.Find("Msg").Info.Text;
 		Assert.StartsWith("このところ、幻想郷の土地", msg);
@@ -47,7 +39,7 @@ public class StoryTests : HostTest
 		Assert.Null(H.Find("MsgFrame"));
 		Assert.Equal(-1, H.Game.gi.advLine);
 		int turn = H.Game.gi.nowTurn;
-		Until(() => H.Game.gi.nowTurn > turn || (H.Find("DiceBtn") != null && H.Find("DiceBtn").Info.Enabled));
+		WaitFor(() => H.Game.gi.nowTurn > turn || (H.Find("DiceBtn") != null && H.Find("DiceBtn").Info.Enabled), 30);
 	}
 }
 
