@@ -44,5 +44,7 @@ public abstract class HostTest : IDisposable
 	public void Dispose()
 	{
 		try { Directory.Delete(Dir, true); } catch (IOException) {}
+		// a script's exception is only logged by the engine: a test that leaves one fails
+		if (H != null) Assert.Empty(UnityEngine.Engine.Errors);
 	}
 }

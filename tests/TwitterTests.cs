@@ -6,7 +6,7 @@ using Xunit;
 public class TwitterTests : HostTest
 {
 	/// <summary>Opens the dialog, asks for a token and returns the PIN the service wrote to the log.</summary>
-	string RequestPin()
+	string RequestPin(bool okFirst = false)
 	{
 		TextWriter err = Console.Error;
 		StringWriter log = new StringWriter();
@@ -15,6 +15,7 @@ public class TwitterTests : HostTest
 		{
 			Start("GM_TWITTERDLG");
 			Assert.Equal("", H.Find("EDIT_PIN").Info.Text);
+			if (okFirst) H.Click("Btn_OK");
 			H.Click("DLG_ACOUNT");
 			H.Wait(0.5f);
 		}
@@ -38,6 +39,17 @@ public class TwitterTests : HostTest
 		Assert.NotEmpty(H.Game.sysInfo.twScreenName);
 		Assert.NotEmpty(H.Game.sysInfo.twToken);
 		Assert.NotEmpty(H.Game.sysInfo.twTokenSecret);
+	}
+
+	[Fact]
+	public void OkBeforeRequestIsLoggedAndTheDialogGoesOn()
+	{
+		string pin = RequestPin(true);
+		Assert.NotEmpty(UnityEngine.Engine.Errors);
+		Assert.All(UnityEngine.Engine.Errors, e => Assert.IsType<NullReferenceException>(e));
+		UnityEngine.Engine.Errors.Clear();
+		EnterPin(pin);
+		Assert.NotEmpty(H.Game.sysInfo.twToken);
 	}
 
 	[Fact]

@@ -230,7 +230,7 @@ namespace UnityEngine
 			get
 			{
 				if (persistent == null)
-					persistentDataPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "TOHOPOLY");
+					persistentDataPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), "TOHOPOLY");
 				return persistent;
 			}
 			set

@@ -237,7 +237,7 @@ namespace UnityEngine
 			}
 			catch (TargetInvocationException e)
 			{
-				System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw();
+				Engine.Report(e.InnerException);
 			}
 		}
 	}
@@ -253,6 +253,9 @@ namespace UnityEngine
 		static readonly List<KeyValuePair<Object, float>> toDestroy = new List<KeyValuePair<Object, float>>();
 		internal static readonly List<Action> nextFrame = new List<Action>();
 
+		/// <summary>Exceptions thrown by scripts since Reset; each was logged and the game went on, as in the engine.</summary>
+		public static readonly List<Exception> Errors = new List<Exception>();
+
 		/// <summary>True once the game called Application.Quit.</summary>
 		public static bool QuitRequested { get; internal set; }
 
@@ -263,6 +266,7 @@ namespace UnityEngine
 			coroutines.Clear();
 			toDestroy.Clear();
 			nextFrame.Clear();
+			Errors.Clear();
 			QuitRequested = false;
 			Time.time = 0f;
 			Input.Reset();
@@ -270,6 +274,12 @@ namespace UnityEngine
 			PlayerPrefs.Reset();
 			Network.Reset();
 			MasterServer.Reset();
+		}
+
+		internal static void Report(Exception e)
+		{
+			Errors.Add(e);
+			Debug.LogException(e);
 		}
 
 		internal static void ScheduleDestroy(Object o, float at)
@@ -301,7 +311,11 @@ namespace UnityEngine
 			coroutines.RemoveAll(c => c.done);
 			Action[] due = nextFrame.ToArray();
 			nextFrame.Clear();
-			foreach (Action a in due) a();
+			foreach (Action a in due)
+			{
+				try { a(); }
+				catch (TargetInvocationException e) { Report(e.InnerException); }
+			}
 			foreach (MonoBehaviour b in behaviours.ToArray())
 				if (!b.destroyed) b.Call("OnGUI");
 			foreach (KeyValuePair<Object, float> d in toDestroy.ToArray())
@@ -342,7 +356,16 @@ namespace UnityEngine
 			{
 				if (c.owner.destroyed) { c.done = true; return; }
 				IEnumerator top = c.stack.Peek();
-				if (!top.MoveNext())
+				bool moved;
+				try { moved = top.MoveNext(); }
+				catch (Exception e)
+				{
+					// a coroutine that threw ends
+					Report(e);
+					c.done = true;
+					return;
+				}
+				if (!moved)
 				{
 					c.stack.Pop();
 					continue;
@@ -373,6 +396,11 @@ namespace UnityEngine
 		public static void Log(object message)
 		{
 			Console.Error.WriteLine(message);
+		}
+
+		public static void LogException(Exception exception)
+		{
+			Console.Error.WriteLine(exception);
 		}
 	}
 
