@@ -110,7 +110,7 @@ public class GameManager : MonoBehaviour {
         {
             hVal.Add(st.Pop());
         }
-        for (int i = 0; i < hVal.Count; i++)
+        for (int i = hVal.Count - 1; i >= 0; i--)
         {
             st.Push(hVal[i]);
         }
@@ -120,7 +120,7 @@ public class GameManager : MonoBehaviour {
     public void ArrayListToStack(ArrayList hVal, ref Stack st)
     {
         st = new Stack();
-        for (int i = 0; i < hVal.Count; i++)
+        for (int i = hVal.Count - 1; i >= 0; i--)
         {
             st.Push(hVal[i]);
         }

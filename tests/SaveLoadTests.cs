@@ -169,5 +169,26 @@ public class SaveLoadTests : SaveLoadBase
 			Assert.Equal(power - cost, Human().MPower);
 			Assert.NotEqual(0, Human().item[0]);
 		}
+
+		[Fact]
+		public void NestedGosubsKeepTheirOrderThroughSaveAndLoad()
+		{
+			Board();
+			Change(1);
+			Change(2);
+			H.Game.SwitchStack.Push("a"); H.Game.SwitchStack.Push("b");
+			System.Func<string> both = () => State() + " " + string.Join(",", H.Game.SwitchStack.ToArray());
+			string saved = both();
+			Menu("Btn_SAVE");
+			Ask(1, "保存しますか？");
+			H.Click("Btn_YES");
+			Assert.Equal(saved, both());
+			Change(3);
+
+			Menu("Btn_LOAD");
+			Ask(1, "ロードしますか？");
+			H.Click("Btn_YES");
+			Assert.Equal(saved, both());
+		}
 	}
 }
