@@ -121,12 +121,13 @@ public static class GZipStorage
                 rec.size = BitConverter.ToInt32(ibuf, 0);
                 src.Read(ibuf, 0, 4);
                 rec.offset = BitConverter.ToInt32(ibuf, 0);
-                // Name matching ignores case. Without a match, rec keeps the last entry read, and
-                // that entry's data is returned.
+                // Name matching ignores case. Without a match, rec is emptied, so no entry's data
+                // is returned.
                 if (rec.fname.ToLower() == fname.ToLower())
                 {
                     break;
                 }
+                rec.Undefine();
             }
 
             // ファイル情報であればロードする
@@ -166,9 +167,8 @@ public static class GZipStorage
                 rec.size = BitConverter.ToInt32(ibuf, 0);
                 src.Read(ibuf, 0, 4);
                 rec.offset = BitConverter.ToInt32(ibuf, 0);
-                // fname is treated as a regular expression, not a literal name, so characters such
-                // as "." match any character.
-                if (Regex.IsMatch(rec.fname, fname, RegexOptions.CultureInvariant))
+                // The whole name must match, ignoring case, as in UnPack.
+                if (rec.fname.ToLower() == fname.ToLower())
                 {
                     rslt = true;
                     break;
