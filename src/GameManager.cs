@@ -526,7 +526,14 @@ public class GameManager : MonoBehaviour {
 			switch(ar[0].ToUpper())
 			{
 			case "#NAME":
-				if(marked==true) createNewSprite(spr);
+				if(marked==true)
+				{
+					spr.Info=spri;
+					createNewSprite(spr);
+					spri=new SpriteInfo();
+					spri.Clear();
+					spr=new Sprite();
+				}
 				spri.Name=ar[2].ToUpper();
 				marked=true;
 				break;

@@ -21,4 +21,14 @@ public class CommonTests : HostTest
 		Assert.Equal("text of a.txt", Encoding.UTF8.GetString(GZipStorage.UnPack(arch, "A.TXT")));
 		Assert.Equal(new byte[1024], GZipStorage.UnPack(arch, "c.txt"));
 	}
+
+	[Fact]
+	public void EachSpriteDefinitionMakesItsOwnSprite()
+	{
+		Title();
+		H.Game.makeSprite(new UnityEngine.TextAsset(Encoding.UTF8.GetBytes("#NAME = one\n#WIDTH = 10\n#NAME = two\n#WIDTH = 20\n")));
+		H.Frame();
+		Assert.Equal(10, ((Sprite)H.Game.SM.spr["ONE"]).Info.Width);
+		Assert.Equal(20, ((Sprite)H.Game.SM.spr["TWO"]).Info.Width);
+	}
 }
