@@ -463,8 +463,8 @@ public class ScriptCtrl {
 
 	/// <summary>
 	/// Skips lines until one starts with word. A nested if or switch is skipped whole so its own
-	/// else/endif/endcase does not end the outer block. Matching is by prefix and is
-	/// case-sensitive.
+	/// else/endif/endcase does not end the outer block. Matching is by prefix and, as in process(),
+	/// ignores case.
 	/// </summary>
 	private void skipParagraph( string word )
 	{
@@ -472,7 +472,7 @@ public class ScriptCtrl {
 		{
 			string a= (string)scrData.GetByIndex(globalLine);
 			globalLine ++;
-			a = a.TrimStart( new char[]{} );
+			a = a.TrimStart( new char[]{} ).ToLower();
 			if( a.IndexOf(word)==0 )
 				break;
 			// else の場合は endif で止まる。

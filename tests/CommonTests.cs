@@ -31,4 +31,18 @@ public class CommonTests : HostTest
 		Assert.Equal(10, ((Sprite)H.Game.SM.spr["ONE"]).Info.Width);
 		Assert.Equal(20, ((Sprite)H.Game.SM.spr["TWO"]).Info.Width);
 	}
+
+	[Fact]
+	public void ScriptInCapitalsSkipsAFalseIfToItsEndif()
+	{
+		Start();
+		ScriptCtrl s = new ScriptCtrl();
+		s.gameMgr = H.Game;
+		s.Init();
+		s.Clear();
+		foreach (string l in new[] { "SET n=1", "IF n == 2", "\tSET a=1", "ENDIF", "SET b=1", "EXIT" }) s.Add(l);
+		s.execute();
+		Assert.False(H.Game.valueTable.ContainsKey("a"));
+		Assert.Equal("1", H.Game.valueTable["b"]);
+	}
 }
