@@ -157,8 +157,8 @@ public class ScriptCtrl {
 	}
 
 	/// <summary>
-	/// Comparisons parse both sides with int.Parse, so a value such as "1.5" passes IsNumeric but
-	/// throws here.
+	/// Comparisons parse both sides as decimal numbers, so a value such as "1.5" compares as
+	/// IsNumeric accepts it.
 	/// </summary>
 	public bool execEvaluation( string l, string r, eEquMode equ )
 	{
@@ -172,22 +172,22 @@ public class ScriptCtrl {
 			{
 				case eEquMode.EQ:
 					l = getValue(l);
-					if( l.Length>0 && int.Parse(l) == int.Parse(r) )
+					if( l.Length>0 && double.Parse(l) == double.Parse(r) )
 						bRet = true;
 					break;
 				case eEquMode.NOT_EQ:
 					l = getValue(l);
-					if( l.Length>0 && int.Parse(l) != int.Parse(r) )
+					if( l.Length>0 && double.Parse(l) != double.Parse(r) )
 						bRet = true;
 					break;
 				case eEquMode.EQ_LARGE:
 					l = getValue(l);
-					if( l.Length>0 && int.Parse(l) >= int.Parse(r) )
+					if( l.Length>0 && double.Parse(l) >= double.Parse(r) )
 						bRet = true;
 					break;
 				case eEquMode.EQ_SMALL:
 					l = getValue(l);
-					if( l.Length>0 && int.Parse(l) <= int.Parse(r) )
+					if( l.Length>0 && double.Parse(l) <= double.Parse(r) )
 						bRet = true;
 					break;
 				// LET only assigns to a non-numeric name, and it stores the already resolved right
@@ -201,12 +201,12 @@ public class ScriptCtrl {
 					break;
 				case eEquMode.SMALL:
 					l = getValue(l);
-					if( l.Length>0 && int.Parse(l) < int.Parse(r) )
+					if( l.Length>0 && double.Parse(l) < double.Parse(r) )
 						bRet = true;
 					break;
 				case eEquMode.LARGE:
 					l = getValue(l);
-					if( l.Length>0 && int.Parse(l) > int.Parse(r) )
+					if( l.Length>0 && double.Parse(l) > double.Parse(r) )
 						bRet = true;
 					break;
 				default:
