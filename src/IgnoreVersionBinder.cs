@@ -14,8 +14,10 @@ public class IgnoreVersionBinder : System.Runtime.Serialization.SerializationBin
 		for (int start = typeName.IndexOf('['); start >= 0; start = typeName.IndexOf('[', start))
 		{
 			// Cuts from the comma to the closing bracket. For example, "List`1[[Foo, Asm,
-			// Version=1]]" becomes "List`1[[Foo]]".
-			start = typeName.IndexOf(',', start);
+			// Version=1]]" becomes "List`1[[Foo]]". An array's brackets ("Foo[]", "Foo[,]") have
+			// no assembly name after them and are kept.
+			start = typeName.IndexOf(", ", start);
+			if (start < 0) break;
 			int last = typeName.IndexOf(']', start);
 			typeName = typeName.Remove(start, last - start);
 		}

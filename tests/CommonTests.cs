@@ -45,4 +45,13 @@ public class CommonTests : HostTest
 		Assert.False(H.Game.valueTable.ContainsKey("a"));
 		Assert.Equal("1", H.Game.valueTable["b"]);
 	}
+
+	[Fact]
+	public void BinderFindsArrayTypes()
+	{
+		IgnoreVersionBinder b = new IgnoreVersionBinder();
+		Assert.Equal(typeof(int[]), b.BindToType("mscorlib", "System.Int32[]"));
+		Assert.Equal(typeof(int[,]), b.BindToType("mscorlib", "System.Int32[,]"));
+		Assert.Equal(typeof(System.Collections.Generic.List<int[]>), b.BindToType("mscorlib", "System.Collections.Generic.List`1[[System.Int32[], mscorlib, Version=4.0.0.0]]"));
+	}
 }
