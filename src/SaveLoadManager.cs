@@ -33,8 +33,11 @@ public class SaveLoadManager
         XmlSerializer	XS = new XmlSerializer( typeof(GameInfo) );
         // FileMode.Open throws if the slot file does not exist, so check isExistsSaveData first.
         FileStream		FL = new FileStream( FilePath, FileMode.Open );
-        gameInfo	= (GameInfo)XS.Deserialize(FL);
-        FL.Close();
+        try{
+            gameInfo	= (GameInfo)XS.Deserialize(FL);
+        } finally{
+            FL.Close();
+        }
     }
     
     public void SaveData( int n )
