@@ -15,6 +15,7 @@ public class GameManager : MonoBehaviour {
 	public int scrWidth; // 画面解像度幅
 	public int scrHeight; // 画面解像度高さ
 	public ArrayList bgmObj = new ArrayList();
+	private ArrayList seObj = new ArrayList();
 	public BGMInfo bgmInfo;
 	public SysInfo sysInfo;
 	public Font[] font;
@@ -804,15 +805,18 @@ public class GameManager : MonoBehaviour {
 		GameObject gmobj = new GameObject(fname);
 		gmobj.transform.position=transform.position;
 
-		AudioSource[] sources=gameObject.GetComponents<AudioSource>();
+		foreach(AudioSource source in seObj.ToArray()) if(source==null) seObj.Remove(source);
+		AudioSource[] sources=(AudioSource[])seObj.ToArray(typeof(AudioSource));
 		if (sources.Length < 10) {
 			AudioSource audiosource = gmobj.AddComponent<AudioSource>();
+			seObj.Add(audiosource);
 			audiosource.clip=se;
 			audiosource.volume=sysInfo.SE_Volume/10f;
 			audiosource.Play();
 			Destroy(gmobj,se.length);
 			return audiosource;
 		}
+		Destroy(gmobj);
 		return null;
 	}
 	
