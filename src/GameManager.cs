@@ -866,6 +866,7 @@ public class GameManager : MonoBehaviour {
 
 	public void SaveScreenShotToMemory()
 	{
+		if(ScreenShot!=null) Destroy(ScreenShot);
 		ScreenShot=new Texture2D(scrWidth,scrHeight,TextureFormat.RGB24, false);
 		ScreenShot.ReadPixels(new Rect(0,0,scrWidth,scrHeight), 0, 0);
 		ScreenShot.Apply (); 
