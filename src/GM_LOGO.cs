@@ -20,8 +20,7 @@ public class GM_LOGO : GameMode {
 		timer = Time.time;
 		getSpr( "LOGO").Info.Visible = false;
         movTexture = (UnityEngine.MovieTexture)Resources.Load("Movie/sw_logo");
-	    // Without the logo movie the mode stays on lsDISP_LOGO. OnUpdate then reads movTexture,
-	    // which is null.
+	    // Without the logo movie OnUpdate goes on to the warning at once.
 	    if ( movTexture == null) { Debug.Log("movTexture is null"); return;}
 	    gameMgr.setMovieTexture(movTexture);
 	    movTexture.Play();
@@ -35,7 +34,7 @@ public class GM_LOGO : GameMode {
 		// A click skips only the opening movie, not the logo or the warning.
 		if ( Input.GetMouseButton( 0) && step == eLOGO_STEP.lsWAIT_MOVIE)
 		{
-		    movTexture.Stop();
+		    if ( movTexture != null) movTexture.Stop();
             gameMgr.audio.Stop();
 		    step = eLOGO_STEP.lsQUIT_LOGO;
 		    timer = Time.time;
@@ -45,7 +44,7 @@ public class GM_LOGO : GameMode {
 		{
 		    if ( Input.GetKey( KeyCode.Escape))
 		    {
-    		    movTexture.Stop();
+    		    if ( movTexture != null) movTexture.Stop();
                 gameMgr.audio.Stop();
                 step = eLOGO_STEP.lsQUIT_LOGO;
 		    }
@@ -54,7 +53,7 @@ public class GM_LOGO : GameMode {
 		{
 			case eLOGO_STEP.lsDISP_LOGO:	
 				// ロゴムービ終了?
-				if ( !movTexture.isPlaying)
+				if ( movTexture == null || !movTexture.isPlaying)
 				{
 					// 注意書き表示へ
 					step = eLOGO_STEP.lsDISP_WARNING;
@@ -73,14 +72,18 @@ public class GM_LOGO : GameMode {
 			// from the next frame.
 			case eLOGO_STEP.lsPLAY_MOVIE:
                 movTexture = (UnityEngine.MovieTexture)Resources.Load("Movie/opmv");
-		        gameMgr.setMovieTexture(movTexture);
-		        movTexture.Play();
-	            gameMgr.audio.Play();
+				// Without the opening movie lsWAIT_MOVIE goes on to the title at once.
+				if ( movTexture != null)
+				{
+					gameMgr.setMovieTexture(movTexture);
+					movTexture.Play();
+					gameMgr.audio.Play();
+				}
 				step = eLOGO_STEP.lsWAIT_MOVIE;
 				break;
 
 			case eLOGO_STEP.lsWAIT_MOVIE:
-				if( !movTexture.isPlaying)
+				if( movTexture == null || !movTexture.isPlaying)
 				{
 					step = eLOGO_STEP.lsQUIT_LOGO;
 					timer = t;

@@ -1,4 +1,5 @@
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -19,6 +20,25 @@ public class StartTests : HostTest
 		H.Game.SysSaveData();
 		Title();
 		Assert.Equal(7, H.Game.sysInfo.BGM_Volume);
+	}
+
+	[Fact]
+	public void StartWithoutMoviesReachesTitle()
+	{
+		// the game's resources without Movie/, as in a build that has no movies
+		string assets = Path.Combine(Dir, "game", "Assets");
+		foreach (string f in Directory.GetFiles(Path.Combine(Application.dataPath, "Resources"), "*", SearchOption.AllDirectories))
+		{
+			string rel = Path.GetRelativePath(Application.dataPath, f);
+			if (rel.StartsWith(Path.Combine("Resources", "Movie"))) continue;
+			Directory.CreateDirectory(Path.GetDirectoryName(Path.Combine(assets, rel)));
+			File.Copy(f, Path.Combine(assets, rel));
+		}
+		FieldInfo data = typeof(Application).GetField("data", BindingFlags.NonPublic | BindingFlags.Static);
+		object was = data.GetValue(null);
+		data.SetValue(null, assets);
+		try { Title(); }
+		finally { data.SetValue(null, was); }
 	}
 
 	[Fact]
