@@ -121,9 +121,8 @@ public class GM_LOBBY : GameMode
                     HostData[] data = MasterServer.PollHostList();
                     
                     // The panel sprite's mode tells which slot was clicked: PNL_SERVER1 is index
-                    // 0. The index is taken directly into PollHostList, without the scroll offset
-                    // dispMatchTable adds.
-                    int target = (int)spr._gm.thisMode - (int)eGAMEMODE.PNL_SERVER1;
+                    // 0. The index into PollHostList adds the scroll offset, as dispMatchTable does.
+                    int target = (int)spr._gm.thisMode - (int)eGAMEMODE.PNL_SERVER1 + (int)getSpr("Ctrl_VScrBar").Info.Value;
                     Debug.Log( "Network.player " + Network.player);
                     Debug.Log( "Host= " + data[target].gameName + " comm= " + data[target].comment + " num= " + data[target].connectedPlayers);
                     NetworkConnectionError err = Network.Connect(data[target]);

@@ -46,6 +46,19 @@ public class LobbyTests : HostTest
 	}
 
 	[Fact]
+	public void ScrolledPanelJoinsTheTableItShows()
+	{
+		Lobby("Bob");
+		foreach (string n in new[] { "Mokou", "Keine", "Kaguya", "Eirin", "Reisen" }) Table(n);
+		H.Click("Btn_REFRESH");
+		H.Find("Ctrl_VScrBar").Info.Value = 1;	// the scroll bar one row down
+		H.Frame();
+		Assert.Equal("Keine", H.Find("GRP_TEXT#PNL_SERVER1").Info.Text);
+		H.Click("Btn_Conn#PNL_SERVER1");
+		Assert.Equal("Keine", H.Game.EntriedParty.PartyName);
+	}
+
+	[Fact]
 	public void JoinDisconnectAndStart()
 	{
 		Lobby("Bob");
