@@ -128,6 +128,9 @@ public class GM_LOBBY : GameMode
                     NetworkConnectionError err = Network.Connect(data[target]);
                     Debug.Log( "Network.player " + Network.player);
                     Debug.Log( "nce " + err);
+                    // Not joined: no message, no entry, the panels stay as they are.
+                    if ( err != NetworkConnectionError.NoError)
+                        break;
                     Debug.Log( "Host= " + data[target].gameName + " comm= " + data[target].comment + " num= " + data[target].connectedPlayers);
                     // 他のクライアントに入室を知らせる
                     gameMgr.networkView.RPC( "AddMember", RPCMode.All, gameMgr.sysInfo.UserName);

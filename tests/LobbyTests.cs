@@ -34,14 +34,14 @@ public class LobbyTests : HostTest
 		Assert.Equal(128, H.Find("Btn_Conn").Info.U);
 	}
 
-	void Table(string name)
+	void Table(string name, int players = 1)
 	{
 		HostData h = new HostData();
 		h.gameType = H.Game.gameName;
 		h.gameName = name;
 		h.comment = "1.11 welcome";
 		h.playerLimit = 4;
-		h.connectedPlayers = 1;
+		h.connectedPlayers = players;
 		MasterServer.Register(h);
 	}
 
@@ -56,6 +56,20 @@ public class LobbyTests : HostTest
 		Assert.Equal("Keine", H.Find("GRP_TEXT#PNL_SERVER1").Info.Text);
 		H.Click("Btn_Conn#PNL_SERVER1");
 		Assert.Equal("Keine", H.Game.EntriedParty.PartyName);
+	}
+
+	[Fact]
+	public void FullTableIsNotJoined()
+	{
+		Lobby("Bob");
+		Table("Mokou", 4);
+		H.Click("Btn_REFRESH");
+		H.Click("Btn_Conn#PNL_SERVER1");
+		H.Wait(0.5f);
+		Assert.Equal(NetworkPeerType.Disconnected, Network.peerType);
+		Assert.Null(H.Game.EntriedParty);
+		Assert.Equal(0, H.Find("Btn_Conn#PNL_SERVER1").Info.U);
+		Assert.True(H.Find("Btn_HOST").Info.Enabled);
 	}
 
 	[Fact]
