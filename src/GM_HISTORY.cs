@@ -97,10 +97,10 @@ public class GM_HISTORY : GameMode
     void DoDown()
     {
             nowLine++;
-            // The last entry always stays visible, so nowLine tops out at Count-1. On an empty
-            // list this would set it to -1.
+            // The last entry always stays visible, so nowLine tops out at Count-1, or 0 on an
+            // empty list.
             if ( nowLine >= his.Count) {
-                nowLine = his.Count - 1;
+                nowLine = Math.Max( 0, his.Count - 1);
                 accel = Vector3.zero;
             }
             UpdateHistory();

@@ -139,6 +139,20 @@ public class SaveLoadTests : SaveLoadBase
 		}
 
 		[Fact]
+		public void EmptyLogScrollsDown()
+		{
+			Board();
+			H.Click("Btn_Title");
+			H.Wait(0.2f);
+			H.Click("Btn_LOG");
+			Assert.Equal(eGAMEMODE.GM_HISTORY, Mode);
+			H.Click("Btn_DOWN");
+			Assert.Empty(UnityEngine.Engine.Errors);
+			H.Click("Btn_BACK");
+			Assert.Equal(eGAMEMODE.GM_GAMEBOARD, Mode);
+		}
+
+		[Fact]
 		public void LoadFromBoardMenuRestoresInPlace()
 		{
 			Board();
