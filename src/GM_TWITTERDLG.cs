@@ -65,7 +65,9 @@ public class GM_TWITTERDLG : GameMode
 
 				case 2:
 					// Needs a successful request-token step first, because the token comes from
-					// m_RequestTokenResponse.
+					// m_RequestTokenResponse; before it, OK does nothing.
+					if (this.m_RequestTokenResponse == null)
+						break;
 					gameMgr.CallCoroutine (Twitter.API.GetAccessToken (CONSUMER_KEY, CONSUMER_SECRET, this.m_RequestTokenResponse.Token, getSpr ("EDIT_PIN").Info.Text, new Twitter.AccessTokenCallback (this.OnAccessTokenCallback)));
 					break;
 

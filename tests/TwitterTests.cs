@@ -42,12 +42,11 @@ public class TwitterTests : HostTest
 	}
 
 	[Fact]
-	public void OkBeforeRequestIsLoggedAndTheDialogGoesOn()
+	public void OkBeforeRequestDoesNothingAndTheDialogGoesOn()
 	{
 		string pin = RequestPin(true);
-		Assert.NotEmpty(UnityEngine.Engine.Errors);
-		Assert.All(UnityEngine.Engine.Errors, e => Assert.IsType<NullReferenceException>(e));
-		UnityEngine.Engine.Errors.Clear();
+		Assert.Empty(UnityEngine.Engine.Errors);
+		Assert.Equal("", H.Game.sysInfo.twToken);
 		EnterPin(pin);
 		Assert.NotEmpty(H.Game.sysInfo.twToken);
 	}
