@@ -113,7 +113,7 @@ public class GM_TWITTERDLG : GameMode
 		this.m_AccessTokenResponse.Token = gameMgr.sysInfo.twToken;
 		this.m_AccessTokenResponse.TokenSecret = gameMgr.sysInfo.twTokenSecret;
 		
-		if (!string.IsNullOrEmpty(this.m_AccessTokenResponse.Token) &&
+		if (!string.IsNullOrEmpty(this.m_AccessTokenResponse.UserId) &&
 			!string.IsNullOrEmpty(this.m_AccessTokenResponse.ScreenName) &&
 			!string.IsNullOrEmpty(this.m_AccessTokenResponse.Token) &&
 			!string.IsNullOrEmpty(this.m_AccessTokenResponse.TokenSecret))
