@@ -125,7 +125,7 @@ public class TOHOPOLY  : NetGameManager {
         sysInfo.BGM_Volume = 3;
         sysInfo.SE_Volume = 3;
         sysInfo.Language = eLangMsg.Japanese;
-        sysInfo.floatVar[0] = 0.5f;
+        waitTime = sysInfo.floatVar[0] = 0.5f;
         // Slot 0 of floatVar is the wait time read back into waitTime on load.
         sysInfo.intVar[0] = 5;
 

@@ -20,6 +20,7 @@ public class StartTests : HostTest
 		H.Game.SysSaveData();
 		Title();
 		Assert.Equal(7, H.Game.sysInfo.BGM_Volume);
+		Assert.Equal(0.5f, H.Game.waitTime);	// the first run's default wait time, saved
 	}
 
 	[Fact]
