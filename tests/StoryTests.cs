@@ -24,6 +24,8 @@ public class StoryTests : HostTest
 		Assert.Equal(msg, H.Find("MsgS1").Info.Text);
 		Assert.Equal(msg, H.Find("MsgS2").Info.Text);
 		Assert.Equal(2f, H.Find("STD1").Info.scaleU);	// 300 wide over the 150-pixel stand image
+		((GM_ADV)H.Game.CurrentMode).csfColorStd("1 255 102 0");	// the script's colorStd
+		Assert.Equal(new[] { 1f, 0.4f, 0f }, new[] { H.Find("STD1").Info.Red, H.Find("STD1").Info.Green, H.Find("STD1").Info.Blue });
 
 		H.Click("MsgFrame");
 		H.Frame();
