@@ -121,14 +121,16 @@ public class GM_LOBBY : GameMode
                     HostData[] data = MasterServer.PollHostList();
                     
                     // The panel sprite's mode tells which slot was clicked: PNL_SERVER1 is index
-                    // 0. The index is taken directly into PollHostList, without the scroll offset
-                    // dispMatchTable adds.
-                    int target = (int)spr._gm.thisMode - (int)eGAMEMODE.PNL_SERVER1;
+                    // 0. The index into PollHostList adds the scroll offset, as dispMatchTable does.
+                    int target = (int)spr._gm.thisMode - (int)eGAMEMODE.PNL_SERVER1 + (int)getSpr("Ctrl_VScrBar").Info.Value;
                     Debug.Log( "Network.player " + Network.player);
                     Debug.Log( "Host= " + data[target].gameName + " comm= " + data[target].comment + " num= " + data[target].connectedPlayers);
                     NetworkConnectionError err = Network.Connect(data[target]);
                     Debug.Log( "Network.player " + Network.player);
                     Debug.Log( "nce " + err);
+                    // Not joined: no message, no entry, the panels stay as they are.
+                    if ( err != NetworkConnectionError.NoError)
+                        break;
                     Debug.Log( "Host= " + data[target].gameName + " comm= " + data[target].comment + " num= " + data[target].connectedPlayers);
                     // 他のクライアントに入室を知らせる
                     gameMgr.networkView.RPC( "AddMember", RPCMode.All, gameMgr.sysInfo.UserName);

@@ -65,7 +65,9 @@ public class GM_TWITTERDLG : GameMode
 
 				case 2:
 					// Needs a successful request-token step first, because the token comes from
-					// m_RequestTokenResponse.
+					// m_RequestTokenResponse; before it, OK does nothing.
+					if (this.m_RequestTokenResponse == null)
+						break;
 					gameMgr.CallCoroutine (Twitter.API.GetAccessToken (CONSUMER_KEY, CONSUMER_SECRET, this.m_RequestTokenResponse.Token, getSpr ("EDIT_PIN").Info.Text, new Twitter.AccessTokenCallback (this.OnAccessTokenCallback)));
 					break;
 
@@ -111,7 +113,7 @@ public class GM_TWITTERDLG : GameMode
 		this.m_AccessTokenResponse.Token = gameMgr.sysInfo.twToken;
 		this.m_AccessTokenResponse.TokenSecret = gameMgr.sysInfo.twTokenSecret;
 		
-		if (!string.IsNullOrEmpty(this.m_AccessTokenResponse.Token) &&
+		if (!string.IsNullOrEmpty(this.m_AccessTokenResponse.UserId) &&
 			!string.IsNullOrEmpty(this.m_AccessTokenResponse.ScreenName) &&
 			!string.IsNullOrEmpty(this.m_AccessTokenResponse.Token) &&
 			!string.IsNullOrEmpty(this.m_AccessTokenResponse.TokenSecret))

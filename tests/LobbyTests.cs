@@ -34,15 +34,42 @@ public class LobbyTests : HostTest
 		Assert.Equal(128, H.Find("Btn_Conn").Info.U);
 	}
 
-	void Table(string name)
+	void Table(string name, int players = 1)
 	{
 		HostData h = new HostData();
 		h.gameType = H.Game.gameName;
 		h.gameName = name;
 		h.comment = "1.11 welcome";
 		h.playerLimit = 4;
-		h.connectedPlayers = 1;
+		h.connectedPlayers = players;
 		MasterServer.Register(h);
+	}
+
+	[Fact]
+	public void ScrolledPanelJoinsTheTableItShows()
+	{
+		Lobby("Bob");
+		foreach (string n in new[] { "Mokou", "Keine", "Kaguya", "Eirin", "Reisen" }) Table(n);
+		H.Click("Btn_REFRESH");
+		H.Find("Ctrl_VScrBar").Info.Value = 1;	// the scroll bar one row down
+		H.Frame();
+		Assert.Equal("Keine", H.Find("GRP_TEXT#PNL_SERVER1").Info.Text);
+		H.Click("Btn_Conn#PNL_SERVER1");
+		Assert.Equal("Keine", H.Game.EntriedParty.PartyName);
+	}
+
+	[Fact]
+	public void FullTableIsNotJoined()
+	{
+		Lobby("Bob");
+		Table("Mokou", 4);
+		H.Click("Btn_REFRESH");
+		H.Click("Btn_Conn#PNL_SERVER1");
+		H.Wait(0.5f);
+		Assert.Equal(NetworkPeerType.Disconnected, Network.peerType);
+		Assert.Null(H.Game.EntriedParty);
+		Assert.Equal(0, H.Find("Btn_Conn#PNL_SERVER1").Info.U);
+		Assert.True(H.Find("Btn_HOST").Info.Enabled);
 	}
 
 	[Fact]
