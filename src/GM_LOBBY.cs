@@ -162,6 +162,10 @@ public class GM_LOBBY : GameMode
                     ((GM_PARTYPNL)gameMgr.GetMode( eGAMEMODE.PNL_SERVER3)).setConn( true);
                     ((GM_PARTYPNL)gameMgr.GetMode( eGAMEMODE.PNL_SERVER4)).setConn( true);
                     getSpr("Btn_HOST").setEnabled( true);
+                    // Out of the party: a host that closed its table can host again, not start it.
+                    tohopoly.EntriedParty = null;
+                    getSpr("Btn_HOST").Info.Visible = true;
+                    getSpr("BTN_START").Info.Visible = false;
                 }
                 break;
         }

@@ -32,6 +32,12 @@ public class LobbyTests : HostTest
 		Assert.Equal("Aliceの幻想郷", H.Find("GRP_TEXT").Info.Text);
 		Assert.Equal("hi", H.Find("CMT_TEXT").Info.Text);
 		Assert.Equal(128, H.Find("Btn_Conn").Info.U);
+
+		H.Click("Btn_Conn");	// closes the table: no party left to start
+		H.Wait(0.5f);
+		Assert.Null(H.Game.EntriedParty);
+		Assert.Null(H.Find("BTN_START"));
+		Assert.True(H.Find("Btn_HOST").Info.Enabled);
 	}
 
 	void Table(string name, int players = 1)
