@@ -102,20 +102,25 @@ public class GM_ROLLDICE : GameMode
 				if (col >= 0)
 				{
 					Debug.Log("Collisioned!!!!!!!!!");
-					// Fast hits swap velocities and add 10 along each one. Slow hits stop both
-					// dice on random faces, which ignores CheatDice.
+					// Fast hits swap velocities and add 10 along each one; a die that hits a
+					// stopped one stops there and gets its face. Slow hits stop both dice on
+					// their faces, random unless CheatDice sets them.
 					if (v[i].magnitude > 10)
 					{
 						Vector3 swap = v[i];
 						v[i] = v[col] + v[col].normalized * 10;
 						v[col] = swap + swap.normalized * 10;
+						if (v[i] == Vector3.zero)
+						{
+							getSpr("Dice" + (i + 1)).Info.Cell = (CheatDice[i] < 0) ? UnityEngine.Random.Range(0, 6) : CheatDice[i];
+						}
 					}
 					else
 					{
 						v[i] = Vector3.zero;
-						getSpr("Dice" + (i + 1)).Info.Cell = UnityEngine.Random.Range(0, 6);
+						getSpr("Dice" + (i + 1)).Info.Cell = (CheatDice[i] < 0) ? UnityEngine.Random.Range(0, 6) : CheatDice[i];
 						v[col] = Vector3.zero;
-						getSpr("Dice" + (col + 1)).Info.Cell = UnityEngine.Random.Range(0, 6);
+						getSpr("Dice" + (col + 1)).Info.Cell = (CheatDice[col] < 0) ? UnityEngine.Random.Range(0, 6) : CheatDice[col];
 					}
 				}
 				// At 0.75 per frame, a speed of 100 drops below 1 after about 17 frames.

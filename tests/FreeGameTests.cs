@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using Xunit;
 
 /// <summary>A free game whose first entry is the human, with the dice chosen by the debug keys.</summary>
@@ -124,5 +125,23 @@ public class FreeGameRules : FreeGameTest
 		H.Click("Btn_SEL");
 		Assert.NotEqual(5, P(0).ID);
 		Assert.True(H.Game.getAchievement(P(0).ID));
+	}
+
+	[Fact]
+	public void DieThatHitsAStoppedDieStillSettlesOnAFace()
+	{
+		Board();
+		P(0).DiceUseNum = 2;
+		Roll(7);
+		var v = (UnityEngine.Vector3[])typeof(GM_ROLLDICE).GetField("v", System.Reflection.BindingFlags.NonPublic
+			| System.Reflection.BindingFlags.Instance).GetValue(H.Game.CurrentMode);
+		// die 2 has stopped right where the still fast die 1 goes next
+		Sprite d1 = H.Find("Dice1"), d2 = H.Find("Dice2");
+		v[1] = UnityEngine.Vector3.zero;
+		d2.Info.X = d1.Info.X + (int)v[0].x;
+		d2.Info.Y = d1.Info.Y + (int)v[0].z;
+		H.Wait(1.5f);
+		Assert.Equal(eGAMEMODE.GM_ROLLDICE, Mode);
+		Assert.Equal(7, d1.Info.Cell + d2.Info.Cell + 2);
 	}
 }
