@@ -405,16 +405,15 @@ public class GM_CHARASELECT : GameMode
 						GI.entryInfo.Add( p );
 					}
 				}
-				// Assumes entryInfo now holds exactly four players; if fewer were added these
-				// indexes go out of range.
-				for(int i=0;i<4;i++){
+				// entryInfo holds fewer than four players when too few characters are unlocked.
+				for(int i=0;i<GI.entryInfo.Count;i++){
 					((PlayerInfo)GI.entryInfo[i]).User = 1;
 				}
-				((PlayerInfo)GI.entryInfo[UnityEngine.Random.Range(0, 4)]).User = 0;
+				((PlayerInfo)GI.entryInfo[UnityEngine.Random.Range(0, GI.entryInfo.Count)]).User = 0;
 				
 				// 体験版
 				if( !((TOHOPOLY)gameMgr).isFullProduct()){
-					for(int i=0;i<4;i++){
+					for(int i=0;i<GI.entryInfo.Count;i++){
 						((PlayerInfo)GI.entryInfo[i]).User = 1;
 						if(((PlayerInfo)GI.entryInfo[i]).ID==1){
 							((PlayerInfo)GI.entryInfo[i]).User = 0;
@@ -538,8 +537,9 @@ public class GM_CHARASELECT : GameMode
 		if(rndList.Count>0){
 			n = (int)rndList[0];
 		}
-		// n stays -1 when no unlocked, unentered character is left, and EnableSimple[-1] then
-		// throws; callers check n>=0 only after this line has run.
+		// n stays -1 when no unlocked, unentered character is left; -1 is then returned, and the
+		// caller's n>=0 check skips the slot.
+		if(n<0){ return -1; }
 		return (int)tohopoly.EnableSimple[n]-1;
 	}
 	private bool isAlreadyEntried(int idx)

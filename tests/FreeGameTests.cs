@@ -128,6 +128,18 @@ public class FreeGameRules : FreeGameTest
 	}
 
 	[Fact]
+	public void RandomFillsOnlyWithTheUnlockedCharacters()
+	{
+		Title();
+		H.Game.setAchievement(4, false);
+		H.Click("FreeGame");
+		H.Click("Btn_Random");
+		Assert.Equal(3, H.Game.gi.entryInfo.Count);
+		Assert.Single(H.Game.gi.entryInfo.Cast<PlayerInfo>(), p => p.User == 0);
+		Assert.True(H.Find("Btn_Start").Info.Enabled);
+	}
+
+	[Fact]
 	public void DieThatHitsAStoppedDieStillSettlesOnAFace()
 	{
 		Board();
