@@ -108,4 +108,15 @@ public class StoryRuleTests : HostTest
 		Assert.Empty(H.Game.gi.entryInfo);
 		Assert.False(H.Find("Btn_Start").Info.Enabled);
 	}
+
+	[Fact]
+	public void StorySelectionOpensOnTheStoryAfterALockedFirstCharacter()
+	{
+		Title();
+		H.Game.EnableSimple.Remove(5);
+		H.Game.EnableSimple.Insert(0, 5);	// the free list opens on its page 1, story 1's ID
+		H.Click("NewGame");
+		H.Click("Btn_SEL");
+		Assert.Equal(4, H.Game.gi.entryInfo.Count);
+	}
 }
