@@ -173,15 +173,7 @@ public class BoardExtrasRuleTests : BoardBase
 	[Fact]
 	public void ComputerOfferIsAcceptedWithOk()
 	{
-		Board();
-		H.Click("ToolBtn1"); H.Click("GIVE_R"); H.Click("BTN_NO"); H.Click("Btn_OK");
-		// The computer owns everything but area 14, the human's only land, and wants it.
-		foreach (AreaInfo a in H.Game.gi.areaInfo) if (a.Income >= 0) a.Owner = P(1).ID;
-		A(14).Owner = P(0).ID;
-		P(1).MPower = 500;
-		Place(0, 1);
-		Roll(4);
-		Until(() => Mode == eGAMEMODE.GM_OKDLG && Text("DLG_TEXT") == "新しい交渉提案があります。");
+		ComputerOffer();
 		P(0).MPower = 0;   // a human with no power can still be offered a trade
 		H.Click("Btn_OK");
 		Assert.Equal(eGAMEMODE.GM_NEGO, Mode);
@@ -193,5 +185,27 @@ public class BoardExtrasRuleTests : BoardBase
 		Assert.Equal(P(1).ID, A(14).Owner);
 		Assert.Contains(H.Game.gi.areaInfo.Cast<AreaInfo>(), a => a.Owner == P(0).ID);
 		Assert.Equal(mp + pay, P(0).MPower);
+	}
+
+	[Fact]
+	public void ComputerOfferIsAcceptedWithSpace()
+	{
+		ComputerOffer();
+		H.Click("Btn_OK");
+		H.Key("Space");
+		Assert.Equal("交渉成立しました。", Text("DLG_TEXT"));
+	}
+
+	void ComputerOffer()
+	{
+		Board();
+		H.Click("ToolBtn1"); H.Click("GIVE_R"); H.Click("BTN_NO"); H.Click("Btn_OK");
+		// The computer owns everything but area 14, the human's only land, and wants it.
+		foreach (AreaInfo a in H.Game.gi.areaInfo) if (a.Income >= 0) a.Owner = P(1).ID;
+		A(14).Owner = P(0).ID;
+		P(1).MPower = 500;
+		Place(0, 1);
+		Roll(4);
+		Until(() => Mode == eGAMEMODE.GM_OKDLG && Text("DLG_TEXT") == "新しい交渉提案があります。");
 	}
 }
