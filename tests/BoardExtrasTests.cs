@@ -156,8 +156,8 @@ public class BoardExtrasRuleTests : BoardBase
 		A(48).Owner = P(1).ID;
 		string before = board();
 		H.Click("ToolBtn1");
-		H.Click("GIVE_R"); H.Click("GIVE_R");
 		H.Click("TAKE_1"); H.Click("Btn_OK"); H.Click(Cell(48));
+		H.Click("GIVE_R"); H.Click("GIVE_R");   // Offer, disabled while nothing was given, is enabled again
 		Assert.Equal("2", Text("GIVE_PWR"));
 		H.Click("BTN_OFFER");
 		Assert.Equal("交渉は成立しませんでした。", Text("DLG_TEXT"));
