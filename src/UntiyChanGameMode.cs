@@ -861,11 +861,12 @@ public class GM_CONFIG : GameMode
 	}
 
 	/// <summary>
-	/// Any button release ends dragging on all four sliders.
+	/// Any button release ends dragging on all four sliders and the timing of a Chirno press.
 	/// </summary>
 	public override void OnLButtonUp(System.Object obj)
 	{
 		Sprite sp = (Sprite)obj;
+		startChrno = -1;
 		sliderBGM.SliderOnButtonUp(null);
 		sliderSE.SliderOnButtonUp(null);
 		sliderSPEED.SliderOnButtonUp(null);
