@@ -204,12 +204,15 @@ public class GM_SAVELOAD : GameMode
 		string saveUrl = Application.persistentDataPath + "/TohoSave/Save" + saveNum.ToString ("D2");
 		XmlSerializer serializer = new XmlSerializer (typeof(GameInfo));
 		FileStream fs = new FileStream (saveUrl, FileMode.Open);
-		if (tf) {
-			((TOHOPOLY)gameMgr).gi = (GameInfo)serializer.Deserialize (fs);
-		} else {
-			this.gameInfo = (GameInfo)serializer.Deserialize (fs);
+		try {
+			if (tf) {
+				((TOHOPOLY)gameMgr).gi = (GameInfo)serializer.Deserialize (fs);
+			} else {
+				this.gameInfo = (GameInfo)serializer.Deserialize (fs);
+			}
+		} finally {
+			fs.Close ();
 		}
-		fs.Close ();
 		
 		if (tf) {
 			gameMgr.ArrayListToHashTable (((TOHOPOLY)gameMgr).gi.valueTableKey, ((TOHOPOLY)gameMgr).gi.valueTableValue , ref  ((TOHOPOLY)gameMgr).valueTable);
