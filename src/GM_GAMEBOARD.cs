@@ -1092,11 +1092,25 @@ public class GM_GAMEBOARD : GameMode
                             else
                             {
                                 // 手持ちの土地を開放できるか
-                                if (pinfo.User == (int)ePLAYERTYPE.LOCALPLAYER)
+                                if ((pinfo.User == (int)ePLAYERTYPE.LOCALPLAYER) && (pinfo.Mana > 0))
                                 {
                                     tohopoly.gi.stat = eGameStatus.MsgReleaseAllCheck;
                                     OverlapMode(eGAMEMODE.GM_OKDLG, true);
                                     ((GM_OKDLG)gameMgr.CurrentMode).setText("パワーが足りません。<BR>土地を開放してパワーを補充してください。");
+                                }
+                                else if (pinfo.User == (int)ePLAYERTYPE.LOCALPLAYER)
+                                {
+                                    // 手持ちの土地を開放できないので、リタイアか
+                                    if (isStory)
+                                    {
+                                        tohopoly.gi.stat = eGameStatus.AdvLose;
+                                    }
+                                    else
+                                    {
+                                        tohopoly.gi.stat = eGameStatus.AskGameOver;
+                                        OverlapMode(eGAMEMODE.GM_YSENODLG, true);
+                                        ((GM_YSENODLG)gameMgr.CurrentMode).setText("ゲームオーバーです<BR>このゲームを最後まで見ますか？");
+                                    }
                                 }
                                 else
                                 {
@@ -5034,7 +5048,8 @@ public class GM_GAMEBOARD : GameMode
                     case eGameStatus.AskGameOver:
                         if (gameMgr.returnValue.Value == 0)
                         {
-                            if (!Defeated(plturn))
+                            // The local player may be out in another player's turn.
+                            if (!Defeated(GI.entryInfo.IndexOf(userPlayer)))
                             {
                                 endTurn();
                             }

@@ -194,4 +194,27 @@ public class BoardExtrasRuleTests : BoardBase
 		Assert.Contains(H.Game.gi.areaInfo.Cast<AreaInfo>(), a => a.Owner == P(0).ID);
 		Assert.Equal(mp + pay, P(0).MPower);
 	}
+
+	[Fact]
+	public void PlayerWithNoLandIsOutWhenASlipTakesPower()
+	{
+		Board();
+		Roll(3);
+		WaitFor(() => Mode == eGAMEMODE.GM_YSENODLG);
+		H.Click("Btn_NO");
+		// The computer draws the slip by which every other player pays it 100; the human has 50
+		// and no land.
+		A(Home(0)).Owner = 0;
+		P(0).Mana = 0; P(0).MPower = 50; P(0).Left = 0;
+		Place(1, 5);
+		P(1).AutoDice = false;
+		H.Key("Alpha3");
+		WaitFor(() => Mode == eGAMEMODE.GM_MIKUJI);
+		H.Key("F1");
+		WaitFor(() => Mode == eGAMEMODE.GM_YSENODLG);
+		Assert.Equal("ゲームオーバーです<BR>このゲームを最後まで見ますか？", Text("DLG_TEXT"));
+		H.Click("Btn_YES");
+		WaitFor(() => !P(0).alive);
+		Assert.True(P(1).alive);
+	}
 }
