@@ -4497,7 +4497,7 @@ public class GM_GAMEBOARD : GameMode
                         break;
                     // 相手が考える
                     case 4:
-                        int n = COM_ThinkTrade(plturn);
+                        int n = COM_ThinkTrade(tohopoly.getEntryIDFromCharaID(trd2));
                         switch (n)
                         {
                             // No

@@ -196,6 +196,22 @@ public class BoardExtrasRuleTests : BoardBase
 	}
 
 	[Fact]
+	public void OfferIsJudgedByTheComputerPartner()
+	{
+		Board();
+		// Lands of equal value: the human's home counts more only to the human, who owns part of
+		// its region, so the partner gains nothing and refuses.
+		int mine = Home(0), other = 48;
+		A(other).Owner = P(1).ID;
+		A(other).Income = A(mine).Income;
+		H.Click("ToolBtn1");
+		H.Click("GIVE_1"); H.Click("Btn_OK"); H.Click(Cell(mine));
+		H.Click("TAKE_1"); H.Click("Btn_OK"); H.Click(Cell(other));
+		H.Click("BTN_OFFER");
+		Assert.Equal("交渉は成立しませんでした。", Text("DLG_TEXT"));
+	}
+
+	[Fact]
 	public void PlayerWithNoLandIsOutWhenASlipTakesPower()
 	{
 		Board();
