@@ -737,13 +737,12 @@ public class GM_GAMEBOARD : GameMode
                     AreaInfo areainfo = (AreaInfo)GI.areaInfo[resId];
 
 
-                    // Sanctifying requires the user's own cell and a level below 6. The price
-                    // comes from isEnoughMPower, which looks at the cell the player stands on, not
-                    // at the clicked cell.
+                    // Sanctifying requires the user's own cell and a level below 6, and more
+                    // power than the clicked cell's price, as isEnoughMPower asks on purchase.
                     if ((areainfo.Owner == GI.userID) && (areainfo.Value < 6))
                     {
                         int ply = GI.nowTurn % GI.entryInfo.Count;
-                        if (isEnoughMPower(ply))
+                        if (areainfo.NowValue() * ((PlayerInfo)GI.entryInfo[ply]).BuyRate < ((PlayerInfo)GI.entryInfo[ply]).MPower)
                         {
                             PlayerInfo info = (PlayerInfo)GI.entryInfo[ply];
                             // The cost is taken as a short. A large product wraps around in the

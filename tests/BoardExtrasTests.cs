@@ -212,6 +212,31 @@ public class BoardExtrasRuleTests : BoardBase
 	}
 
 	[Fact]
+	public void SanctifyIsPricedOnTheChosenLand()
+	{
+		Board();
+		Place(0, 5);
+		Roll(3);
+		Until(() => Mode == eGAMEMODE.GM_MIKUJI);
+		H.Key("F5");
+		H.Drag("Tutu", 20, 30);
+		H.Wait(1.2f);
+		H.Click("Tutu");
+		Assert.Equal("地鎮する土地を選んでください。", Text("DLG_TEXT"));
+		H.Click("Btn_OK");
+		AreaInfo home = A(Home(0));
+		short price = (short)(home.NowValue() * P(0).BuyRate);
+		P(0).MPower = (short)(price / 2);
+		H.Click(Cell(home.ID));
+		Assert.Equal(price / 2, P(0).MPower);
+		Assert.Equal(0, home.Value);
+		P(0).MPower = 1000;
+		H.Click(Cell(home.ID));
+		Assert.Equal(1000 - price, P(0).MPower);
+		Assert.Equal(P(0).BuyPower, home.Value);
+	}
+
+	[Fact]
 	public void PlayerWithNoLandIsOutWhenASlipTakesPower()
 	{
 		Board();
