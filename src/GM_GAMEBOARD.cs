@@ -1259,6 +1259,12 @@ public class GM_GAMEBOARD : GameMode
                         chaetDice = -1;
                     }
                 }
+                // 予約してあったら採用して消す
+                if (pinfo.ReservedDice >= 0)
+                {
+                    ((GM_ROLLDICE)gameMgr.CurrentMode).setCheat(pinfo.ReservedDice);
+                    pinfo.ReservedDice = -1;
+                }
             }
         }// COM手番の場合
     }
@@ -4027,7 +4033,8 @@ public class GM_GAMEBOARD : GameMode
         bool bCanUseOsatsu = false;
         ArrayList a = new ArrayList();
         ArrayList b = new ArrayList();
-        for (int i = 6; i <= 16; i++)
+        // b[m] marks the cell m ahead, 0 to 12, so that talisman i looks at its roll i - 4.
+        for (int i = 4; i <= 16; i++)
         {
             a.Add(0);
             b.Add(0);
@@ -4075,9 +4082,9 @@ public class GM_GAMEBOARD : GameMode
                     UnityEngine.Debug.Log("al count error i=" + i);
                 }
                 int bl = 0;
-                if ((i + 2) < b.Count)
+                if ((i - 4) < b.Count)
                 {
-                    bl = (int)b[i + 2];
+                    bl = (int)b[i - 4];
                 }
                 else
                 {

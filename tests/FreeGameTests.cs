@@ -62,6 +62,24 @@ public class FreeGameRules : FreeGameTest
 	}
 
 	[Fact]
+	public void ComputerTalismanReservesTheRollToAnItem()
+	{
+		Board();
+		Roll(3);
+		WaitFor(() => Mode == eGAMEMODE.GM_YSENODLG);
+		H.Click("Btn_NO");
+		PlayerInfo com = P(1);
+		Place(1, 10);
+		AreaInfo target = A(Ahead(10, 4));
+		((GM_GAMEBOARD)H.Game.GetMode(eGAMEMODE.GM_GAMEBOARD)).InstallItem(target.mapx, target.mapy, 1);
+		com.item[0] = 8;   // the talisman that reserves a roll of 4
+		WaitFor(() => H.Game.gi.nowTurn == 2);
+		Assert.Equal(0, com.item[0]);
+		Assert.Equal(target.ID, AreaOf(com));
+		Assert.Equal(-1, com.ReservedDice);   // used up by that roll
+	}
+
+	[Fact]
 	public void BranchMovesAlongTheChosenArrow()
 	{
 		Board();
