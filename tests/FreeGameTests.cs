@@ -80,6 +80,26 @@ public class FreeGameRules : FreeGameTest
 	}
 
 	[Fact]
+	public void ComputerQuakeChargesTheOwners()
+	{
+		Board();
+		Roll(3);
+		WaitFor(() => Mode == eGAMEMODE.GM_YSENODLG);
+		H.Click("Btn_NO");
+		Place(1, 51);
+		P(1).AutoDice = false;
+		H.Key("Alpha2");
+		WaitFor(() => Mode == eGAMEMODE.GM_MIKUJI);
+		// Every land is the third player's, so any region the quake picks is charged to it.
+		foreach (AreaInfo a in H.Game.gi.areaInfo) if (a.Income >= 0) a.Owner = P(2).ID;
+		int drawer = P(1).MPower, owner = P(2).MPower;
+		H.Key("F3");
+		WaitFor(() => Mode == eGAMEMODE.GM_GAMEBOARD);
+		Assert.Equal(drawer, P(1).MPower);
+		Assert.True(P(2).MPower < owner);
+	}
+
+	[Fact]
 	public void BranchMovesAlongTheChosenArrow()
 	{
 		Board();
