@@ -2252,9 +2252,9 @@ public class GM_GAMEBOARD : GameMode
     string Centering(string s, int n)
     {
         string result = s;
-        // Pads on the left by about half the free width through the format width n. For "SHOP"
-        // with n = 8 the result is "    SHOP".
-        for (int i = 0; i < (n - s.Length) / 2; s += " ", i++) ;
+        // Pads on the right by half the free width, then right-aligns in the width n. For "SHOP"
+        // with n = 8 the result is "  SHOP  ".
+        for (int i = 0; i < (n - s.Length) / 2; result += " ", i++) ;
         return string.Format("{0," + n + "}", result);
     }
 
@@ -2977,6 +2977,8 @@ public class GM_GAMEBOARD : GameMode
         }
         foreach (string n in als)
         {
+            getSpr("Map").ChildList.Remove(gameMgr.SM.sprOrder[n]);
+            OwnerList.Remove(gameMgr.SM.sprOrder[n]);
             gameMgr.SM.sprOrder.Remove(n);
         }
     }
@@ -4119,9 +4121,9 @@ public class GM_GAMEBOARD : GameMode
         int buys = -1;
         int random;
         PlayerInfo info = (PlayerInfo)GI.entryInfo[ply];
-        // Picks an item id 0 to 16. With more than two dice, 6 becomes 7. With one die, 11 to 16
+        // Picks an item id 1 to 16. With more than two dice, 6 becomes 7. With one die, 11 to 16
         // are replaced by 6 to 10.
-        random = UnityEngine.Random.Range(0, 17);
+        random = UnityEngine.Random.Range(1, 17);
         if ((info.DiceNum > 2) && (random == 6)) random = 7;
         if ((info.DiceNum == 1) && (11 <= random) && (random <= 16)) random = UnityEngine.Random.Range(6, 11);
         for (int i = 0; i < 4; i++)
@@ -4619,7 +4621,7 @@ public class GM_GAMEBOARD : GameMode
                             foreach (AreaInfo areainfo in GI.areaInfo)
                             {
                                 // 手持ちより安く自分の土地である場所のリストを作る
-                                if ((areainfo.NowValue() < info.MPower) && (areainfo.Owner == info.ID))
+                                if ((areainfo.NowValue() * info.BuyRate < info.MPower) && (areainfo.Owner == info.ID))
                                 {
                                     odera.Add(areainfo.ID);
                                 }
@@ -4628,6 +4630,7 @@ public class GM_GAMEBOARD : GameMode
                             {
                                 int num = Convert.ToInt32(odera[UnityEngine.Random.Range(0, odera.Count)]);
                                 drawEffect(((AreaInfo)GI.areaInfo[num]).mapx, ((AreaInfo)GI.areaInfo[num]).mapy, 1);
+                                info.MPower -= (short)(((AreaInfo)GI.areaInfo[num]).NowValue() * info.BuyRate);
                                 ((AreaInfo)GI.areaInfo[num]).Value += info.BuyPower;
                                 // 土地処理
                                 evalPlayerAsset(((AreaInfo)GI.areaInfo[num]).Owner);
@@ -5288,6 +5291,7 @@ public class GM_GAMEBOARD : GameMode
         p1.MPower += (short)trdMP2;
 
         updateScore();
+        evalStreet();
         gameMgr.PlaySe("se012");
     }
 
