@@ -737,13 +737,12 @@ public class GM_GAMEBOARD : GameMode
                     AreaInfo areainfo = (AreaInfo)GI.areaInfo[resId];
 
 
-                    // Sanctifying requires the user's own cell and a level below 6. The price
-                    // comes from isEnoughMPower, which looks at the cell the player stands on, not
-                    // at the clicked cell.
+                    // Sanctifying requires the user's own cell and a level below 6, and more
+                    // power than the clicked cell's price, as isEnoughMPower asks on purchase.
                     if ((areainfo.Owner == GI.userID) && (areainfo.Value < 6))
                     {
                         int ply = GI.nowTurn % GI.entryInfo.Count;
-                        if (isEnoughMPower(ply))
+                        if (areainfo.NowValue() * ((PlayerInfo)GI.entryInfo[ply]).BuyRate < ((PlayerInfo)GI.entryInfo[ply]).MPower)
                         {
                             PlayerInfo info = (PlayerInfo)GI.entryInfo[ply];
                             // The cost is taken as a short. A large product wraps around in the
@@ -1092,11 +1091,25 @@ public class GM_GAMEBOARD : GameMode
                             else
                             {
                                 // 手持ちの土地を開放できるか
-                                if (pinfo.User == (int)ePLAYERTYPE.LOCALPLAYER)
+                                if ((pinfo.User == (int)ePLAYERTYPE.LOCALPLAYER) && (pinfo.Mana > 0))
                                 {
                                     tohopoly.gi.stat = eGameStatus.MsgReleaseAllCheck;
                                     OverlapMode(eGAMEMODE.GM_OKDLG, true);
                                     ((GM_OKDLG)gameMgr.CurrentMode).setText("パワーが足りません。<BR>土地を開放してパワーを補充してください。");
+                                }
+                                else if (pinfo.User == (int)ePLAYERTYPE.LOCALPLAYER)
+                                {
+                                    // 手持ちの土地を開放できないので、リタイアか
+                                    if (isStory)
+                                    {
+                                        tohopoly.gi.stat = eGameStatus.AdvLose;
+                                    }
+                                    else
+                                    {
+                                        tohopoly.gi.stat = eGameStatus.AskGameOver;
+                                        OverlapMode(eGAMEMODE.GM_YSENODLG, true);
+                                        ((GM_YSENODLG)gameMgr.CurrentMode).setText("ゲームオーバーです<BR>このゲームを最後まで見ますか？");
+                                    }
                                 }
                                 else
                                 {
@@ -1245,6 +1258,12 @@ public class GM_GAMEBOARD : GameMode
                         ((GM_ROLLDICE)gameMgr.CurrentMode).setCheat(chaetDice);
                         chaetDice = -1;
                     }
+                }
+                // 予約してあったら採用して消す
+                if (pinfo.ReservedDice >= 0)
+                {
+                    ((GM_ROLLDICE)gameMgr.CurrentMode).setCheat(pinfo.ReservedDice);
+                    pinfo.ReservedDice = -1;
                 }
             }
         }// COM手番の場合
@@ -2233,9 +2252,9 @@ public class GM_GAMEBOARD : GameMode
     string Centering(string s, int n)
     {
         string result = s;
-        // Pads on the left by about half the free width through the format width n. For "SHOP"
-        // with n = 8 the result is "    SHOP".
-        for (int i = 0; i < (n - s.Length) / 2; s += " ", i++) ;
+        // Pads on the right by half the free width, then right-aligns in the width n. For "SHOP"
+        // with n = 8 the result is "  SHOP  ".
+        for (int i = 0; i < (n - s.Length) / 2; result += " ", i++) ;
         return string.Format("{0," + n + "}", result);
     }
 
@@ -2958,6 +2977,8 @@ public class GM_GAMEBOARD : GameMode
         }
         foreach (string n in als)
         {
+            getSpr("Map").ChildList.Remove(gameMgr.SM.sprOrder[n]);
+            OwnerList.Remove(gameMgr.SM.sprOrder[n]);
             gameMgr.SM.sprOrder.Remove(n);
         }
     }
@@ -4014,7 +4035,8 @@ public class GM_GAMEBOARD : GameMode
         bool bCanUseOsatsu = false;
         ArrayList a = new ArrayList();
         ArrayList b = new ArrayList();
-        for (int i = 6; i <= 16; i++)
+        // b[m] marks the cell m ahead, 0 to 12, so that talisman i looks at its roll i - 4.
+        for (int i = 4; i <= 16; i++)
         {
             a.Add(0);
             b.Add(0);
@@ -4062,9 +4084,9 @@ public class GM_GAMEBOARD : GameMode
                     UnityEngine.Debug.Log("al count error i=" + i);
                 }
                 int bl = 0;
-                if ((i + 2) < b.Count)
+                if ((i - 4) < b.Count)
                 {
-                    bl = (int)b[i + 2];
+                    bl = (int)b[i - 4];
                 }
                 else
                 {
@@ -4099,9 +4121,9 @@ public class GM_GAMEBOARD : GameMode
         int buys = -1;
         int random;
         PlayerInfo info = (PlayerInfo)GI.entryInfo[ply];
-        // Picks an item id 0 to 16. With more than two dice, 6 becomes 7. With one die, 11 to 16
+        // Picks an item id 1 to 16. With more than two dice, 6 becomes 7. With one die, 11 to 16
         // are replaced by 6 to 10.
-        random = UnityEngine.Random.Range(0, 17);
+        random = UnityEngine.Random.Range(1, 17);
         if ((info.DiceNum > 2) && (random == 6)) random = 7;
         if ((info.DiceNum == 1) && (11 <= random) && (random <= 16)) random = UnityEngine.Random.Range(6, 11);
         for (int i = 0; i < 4; i++)
@@ -4483,7 +4505,7 @@ public class GM_GAMEBOARD : GameMode
                         break;
                     // 相手が考える
                     case 4:
-                        int n = COM_ThinkTrade(plturn);
+                        int n = COM_ThinkTrade(tohopoly.getEntryIDFromCharaID(trd2));
                         switch (n)
                         {
                             // No
@@ -4599,7 +4621,7 @@ public class GM_GAMEBOARD : GameMode
                             foreach (AreaInfo areainfo in GI.areaInfo)
                             {
                                 // 手持ちより安く自分の土地である場所のリストを作る
-                                if ((areainfo.NowValue() < info.MPower) && (areainfo.Owner == info.ID))
+                                if ((areainfo.NowValue() * info.BuyRate < info.MPower) && (areainfo.Owner == info.ID))
                                 {
                                     odera.Add(areainfo.ID);
                                 }
@@ -4608,6 +4630,7 @@ public class GM_GAMEBOARD : GameMode
                             {
                                 int num = Convert.ToInt32(odera[UnityEngine.Random.Range(0, odera.Count)]);
                                 drawEffect(((AreaInfo)GI.areaInfo[num]).mapx, ((AreaInfo)GI.areaInfo[num]).mapy, 1);
+                                info.MPower -= (short)(((AreaInfo)GI.areaInfo[num]).NowValue() * info.BuyRate);
                                 ((AreaInfo)GI.areaInfo[num]).Value += info.BuyPower;
                                 // 土地処理
                                 evalPlayerAsset(((AreaInfo)GI.areaInfo[num]).Owner);
@@ -5034,7 +5057,8 @@ public class GM_GAMEBOARD : GameMode
                     case eGameStatus.AskGameOver:
                         if (gameMgr.returnValue.Value == 0)
                         {
-                            if (!Defeated(plturn))
+                            // The local player may be out in another player's turn.
+                            if (!Defeated(GI.entryInfo.IndexOf(userPlayer)))
                             {
                                 endTurn();
                             }
@@ -5267,6 +5291,7 @@ public class GM_GAMEBOARD : GameMode
         p1.MPower += (short)trdMP2;
 
         updateScore();
+        evalStreet();
         gameMgr.PlaySe("se012");
     }
 

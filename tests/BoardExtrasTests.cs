@@ -208,4 +208,68 @@ public class BoardExtrasRuleTests : BoardBase
 		Roll(4);
 		Until(() => Mode == eGAMEMODE.GM_OKDLG && Text("DLG_TEXT") == "新しい交渉提案があります。");
 	}
+
+	[Fact]
+	public void OfferIsJudgedByTheComputerPartner()
+	{
+		Board();
+		// Lands of equal value: the human's home counts more only to the human, who owns part of
+		// its region, so the partner gains nothing and refuses.
+		int mine = Home(0), other = 48;
+		A(other).Owner = P(1).ID;
+		A(other).Income = A(mine).Income;
+		H.Click("ToolBtn1");
+		H.Click("GIVE_1"); H.Click("Btn_OK"); H.Click(Cell(mine));
+		H.Click("TAKE_1"); H.Click("Btn_OK"); H.Click(Cell(other));
+		H.Click("BTN_OFFER");
+		Assert.Equal("交渉は成立しませんでした。", Text("DLG_TEXT"));
+	}
+
+	[Fact]
+	public void SanctifyIsPricedOnTheChosenLand()
+	{
+		Board();
+		Place(0, 5);
+		Roll(3);
+		Until(() => Mode == eGAMEMODE.GM_MIKUJI);
+		H.Key("F5");
+		H.Drag("Tutu", 20, 30);
+		H.Wait(1.2f);
+		H.Click("Tutu");
+		Assert.Equal("地鎮する土地を選んでください。", Text("DLG_TEXT"));
+		H.Click("Btn_OK");
+		AreaInfo home = A(Home(0));
+		short price = (short)(home.NowValue() * P(0).BuyRate);
+		P(0).MPower = (short)(price / 2);
+		H.Click(Cell(home.ID));
+		Assert.Equal(price / 2, P(0).MPower);
+		Assert.Equal(0, home.Value);
+		P(0).MPower = 1000;
+		H.Click(Cell(home.ID));
+		Assert.Equal(1000 - price, P(0).MPower);
+		Assert.Equal(P(0).BuyPower, home.Value);
+	}
+
+	[Fact]
+	public void PlayerWithNoLandIsOutWhenASlipTakesPower()
+	{
+		Board();
+		Roll(3);
+		WaitFor(() => Mode == eGAMEMODE.GM_YSENODLG);
+		H.Click("Btn_NO");
+		// The computer draws the slip by which every other player pays it 100; the human has 50
+		// and no land.
+		A(Home(0)).Owner = 0;
+		P(0).Mana = 0; P(0).MPower = 50; P(0).Left = 0;
+		Place(1, 5);
+		P(1).AutoDice = false;
+		H.Key("Alpha3");
+		WaitFor(() => Mode == eGAMEMODE.GM_MIKUJI);
+		H.Key("F1");
+		WaitFor(() => Mode == eGAMEMODE.GM_YSENODLG);
+		Assert.Equal("ゲームオーバーです<BR>このゲームを最後まで見ますか？", Text("DLG_TEXT"));
+		H.Click("Btn_YES");
+		WaitFor(() => !P(0).alive);
+		Assert.True(P(1).alive);
+	}
 }

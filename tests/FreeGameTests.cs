@@ -63,6 +63,45 @@ public class FreeGameRules : FreeGameTest
 	}
 
 	[Fact]
+	public void ComputerTalismanReservesTheRollToAnItem()
+	{
+		Board();
+		Roll(3);
+		WaitFor(() => Mode == eGAMEMODE.GM_YSENODLG);
+		H.Click("Btn_NO");
+		PlayerInfo com = P(1);
+		Place(1, 10);
+		AreaInfo target = A(Ahead(10, 4));
+		((GM_GAMEBOARD)H.Game.GetMode(eGAMEMODE.GM_GAMEBOARD)).InstallItem(target.mapx, target.mapy, 1);
+		com.item[0] = 8;   // the talisman that reserves a roll of 4
+		WaitFor(() => H.Game.gi.nowTurn == 2);
+		Assert.Equal(0, com.item[0]);
+		Assert.Equal(target.ID, AreaOf(com));
+		Assert.Equal(-1, com.ReservedDice);   // used up by that roll
+	}
+
+	[Fact]
+	public void ComputerQuakeChargesTheOwners()
+	{
+		Board();
+		Roll(3);
+		WaitFor(() => Mode == eGAMEMODE.GM_YSENODLG);
+		H.Click("Btn_NO");
+		Place(1, 51);
+		P(1).AutoDice = false;
+		P(1).DiceUseNum = 2;	// two dice, so that any character can roll the 2 to the accident slip cell
+		H.Key("Alpha2");
+		WaitFor(() => Mode == eGAMEMODE.GM_MIKUJI);
+		// Every land is the third player's, so any region the quake picks is charged to it.
+		foreach (AreaInfo a in H.Game.gi.areaInfo) if (a.Income >= 0) a.Owner = P(2).ID;
+		int drawer = P(1).MPower, owner = P(2).MPower;
+		H.Key("F3");
+		WaitFor(() => Mode == eGAMEMODE.GM_GAMEBOARD);
+		Assert.Equal(drawer, P(1).MPower);
+		Assert.True(P(2).MPower < owner);
+	}
+
+	[Fact]
 	public void BranchMovesAlongTheChosenArrow()
 	{
 		Board();
