@@ -80,10 +80,11 @@ public class SpriteInfo
 
 	/// <summary>
 	/// Strips the suffix after the last '#': "Btn_OK#3" gives "Btn_OK". A name without '#',
-	/// including the empty default, makes Substring throw.
+	/// including the empty default, is returned as it is.
 	/// </summary>
 	public string getName() {
-		return Name.Substring(0,Name.LastIndexOf("#"));
+		int i = Name.LastIndexOf("#");
+		return i < 0 ? Name : Name.Substring(0,i);
 	}
 
 	public void setColor(Color c) {
