@@ -50,21 +50,20 @@ public class TextDraw
 		{
 			// 改行
 			if ((m.attr & 0x001) == 0x001) {
-				// A break ends the current row and opens a new one. The flexible spaces center
-				// each row.
+				// A break ends the current row and opens a new one, where the text after the tag
+				// follows. The flexible spaces center each row.
 				GUILayout.FlexibleSpace();
 				GUILayout.EndHorizontal();
 				GUILayout.BeginHorizontal();
 				GUILayout.FlexibleSpace();
-			} else {
-				// 色をセットする
-				GUI.color = new Color(m.color.r, m.color.g, m.color.b, m.color.a);
-				// サイズをセットする
-				GUI.skin.font = font[(int)sz];
-				GUI.skin.label.clipping = TextClipping.Overflow;
-				// ラベルを表示
-				GUILayout.Label(m.letter);
 			}
+			// 色をセットする
+			GUI.color = new Color(m.color.r, m.color.g, m.color.b, m.color.a);
+			// サイズをセットする
+			GUI.skin.font = font[(int)sz];
+			GUI.skin.label.clipping = TextClipping.Overflow;
+			// ラベルを表示
+			GUILayout.Label(m.letter);
 		}
 
 	}
@@ -105,7 +104,8 @@ public class TextDraw
 				string[] params1 = cmds[0].Split(new char[]{' '});
 				
 				foreach( string param in params1 ) {
-					switch(param.ToUpper()) {
+					// An attribute is matched by its name, before '=': COLOR="#FF8000", SIZE="2".
+					switch(param.Split('=')[0].ToUpper()) {
 					case "BR":
 						cmd = eMLCommand.MLCMD_LF;
 						break;
@@ -113,15 +113,20 @@ public class TextDraw
 						cmd = eMLCommand.MLCMD_FONT;
 						break;
 					case "COLOR":
-						int from = param.IndexOf('#');
-						float rr = (float)Convert.ToInt32(param.Substring(from,2)) / (float)255;
-						float gg = (float)Convert.ToInt32(param.Substring(from+2,2)) / (float)255;
-						float bbb = (float)Convert.ToInt32(param.Substring(from+4,2)) / (float)255;
-						col = new Color( rr, gg, bbb, 1.0f );
+						int from = param.IndexOf('#') + 1;
+						if (from > 0) {
+							float rr = (float)Convert.ToInt32(param.Substring(from,2), 16) / (float)255;
+							float gg = (float)Convert.ToInt32(param.Substring(from+2,2), 16) / (float)255;
+							float bbb = (float)Convert.ToInt32(param.Substring(from+4,2), 16) / (float)255;
+							col = new Color( rr, gg, bbb, 1.0f );
+						}
 						break;
 					case "SIZE":
 						// int.Parseで数値の文字列を抜き出して数値に変換
-						size = int.Parse(param.Substring(param.IndexOf('"'),1));
+						int quote = param.IndexOf('"') + 1;
+						if (quote > 0) {
+							size = int.Parse(param.Substring(quote,1));
+						}
 						break;
 					case "B":
 						cmd = eMLCommand.MLCMD_BOLD;
@@ -161,9 +166,6 @@ public class TextDraw
 			}
 
 			msgs.Add(s);
-
-			bb = ~0x001;
-			s.attr &= (byte)bb;
 
 		}	// split ends
 

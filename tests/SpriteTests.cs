@@ -13,4 +13,17 @@ public class SpriteTests : BoardBase
 		si.Name = "Btn_OK";
 		Assert.Equal("Btn_OK", si.getName());
 	}
+
+	[Fact]
+	public void TextTagsBreakColourAndSize()
+	{
+		TextDraw t = new TextDraw("Hi<BR>there<FONT COLOR=\"#FF8000\" SIZE=\"3\">big", new Font[] { new Font(), new Font(), new Font(), new Font() },
+			eFONTSIZE.FS_NORMAL, 1, 1, 1, 1);
+		MessageText br = (MessageText)t.msgs[1], font = (MessageText)t.msgs[2];
+		Assert.Equal(1, br.attr & 1);
+		Assert.Equal("there", br.letter);
+		Assert.Equal(new[] { 1f, 128 / 255f, 0f }, new[] { font.color.r, font.color.g, font.color.b });
+		Assert.Equal(3, font.attr >> 3 & 7);
+		Assert.Equal("big", font.letter);
+	}
 }
