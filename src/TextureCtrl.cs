@@ -40,7 +40,11 @@ public class TextureCtrl {
 			
 			texlist.Add(texname,tex);
 
-			Debug.Log("TextureCtrl Reload : " + filename + " " + tex.width + " " + tex.height );
+			if( tex == null ) {
+				Debug.Log("tex is null ..."+ filename);
+			} else {
+				Debug.Log("TextureCtrl Reload : " + filename + " " + tex.width + " " + tex.height );
+			}
 
 		} else {
 
@@ -152,9 +156,10 @@ public class TextureCtrl {
 
 				if( _tex == null ) {
 					Debug.Log("tex is null ..."+ name);
+				} else {
+					Debug.Log ("TextureCtrl Load : " + name + " " + _tex.width + " " + _tex.height);
 				}
 				((Hashtable)texlist).Add (name, _tex);
-				Debug.Log ("TextureCtrl Load : " + name + " " + _tex.width + " " + _tex.height);
 
 			}
 		}

@@ -26,4 +26,14 @@ public class SpriteTests : BoardBase
 		Assert.Equal(3, font.attr >> 3 & 7);
 		Assert.Equal("big", font.letter);
 	}
+
+	[Fact]
+	public void MissingTextureIsNull()
+	{
+		TextureCtrl tc = new TextureCtrl();
+		Assert.Null(tc.Add("NoSuchImage"));
+		Assert.NotNull(tc.Add("Owner"));
+		tc.Reload("Owner", "NoSuchImage");
+		Assert.Null(tc.texlist["Owner"]);
+	}
 }
