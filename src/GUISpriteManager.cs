@@ -49,11 +49,12 @@ public class GUISpriteManager {
 	
 	public Sprite DuplicateSprite(Sprite si, string newName)
 	{
-		// The new instance is replaced on the next line, so the name change also renames the
-		// sprite passed in.
+		// A new sprite with a copy of the info and the same texture; the one passed in is kept.
 		Sprite rslt_spr = new Sprite();
 
-		rslt_spr = si;
+		rslt_spr.Info = new SpriteInfo();
+		foreach(System.Reflection.FieldInfo f in typeof(SpriteInfo).GetFields()) f.SetValue(rslt_spr.Info, f.GetValue(si.Info));
+		rslt_spr.Texture = si.Texture;
 		rslt_spr.Info.Name = newName;
 		
 		// スプライトの登録
@@ -133,9 +134,8 @@ public class GUISpriteManager {
 				}
 
 				// The group clips to one cell, and the texture is shifted left and up so the
-				// chosen cell lands at the origin. The column comes from Cell alone, but the row
-				// also adds AnimPos.
-				GUI.DrawTexture(new Rect(-(si.Info.U + (si.Info.Cell % si.Info.Col) * si.Info.CellWidth ) * rateW * si.Info.scaleU,
+				// chosen cell (Cell plus AnimPos, row by row across Col columns) lands at the origin.
+				GUI.DrawTexture(new Rect(-(si.Info.U + ((si.Info.Cell + si.Info.AnimPos) % si.Info.Col) * si.Info.CellWidth ) * rateW * si.Info.scaleU,
 				                         -(si.Info.V + ((si.Info.Cell + si.Info.AnimPos) / si.Info.Col) * si.Info.CellHeight ) * rateH * si.Info.scaleV,
 				                         si.Texture.width  * rateW * si.Info.scaleU,
 				                         si.Texture.height * rateH * si.Info.scaleV), si.Texture);
@@ -249,9 +249,11 @@ public class GUISpriteManager {
 		// Names are collected first and removed afterwards, because removing during the foreach
 		// would invalidate the enumerator.
 		ArrayList list = new ArrayList();
+        // A sprite marked nodelete shares a texture loaded before it, so only that texture is kept;
+        // the sprite leaves both lists like the others.
         foreach(Sprite s2 in spr.Values){
-            if(s2.Info.Affiliation == id && s2.nodelete == false){
-				if(tf == true){
+            if(s2.Info.Affiliation == id){
+				if(tf == true && s2.nodelete == false){
 					deleteTexture(s2);
 				}
 				list.Add(s2.Info.Name);
@@ -262,8 +264,6 @@ public class GUISpriteManager {
         }
 		
         list.Clear();
-        // The order list is filtered only by Affiliation, so sprites marked nodelete leave the
-        // draw list but stay in spr.
         foreach(Sprite s2 in sprOrder.Values){
             if(s2.Info.Affiliation == id){
                 list.Add(MakeSprOrderName(s2));

@@ -28,6 +28,21 @@ public class SpriteTests : BoardBase
 	}
 
 	[Fact]
+	public void DuplicateIsANewSprite()
+	{
+		GUISpriteManager sm = new GUISpriteManager();
+		Sprite a = new Sprite();
+		a.Info = new SpriteInfo();
+		a.Info.Name = "A#M"; a.Info.Z = 5; a.Info.X = 7;
+		sm.CreateSprite(a);
+		Sprite b = sm.DuplicateSprite(a, "B#M");
+		Assert.NotSame(a, b);
+		Assert.Equal("A#M", a.Info.Name);
+		Assert.Equal(7, b.Info.X);
+		Assert.Equal(new object[] { a, b }, new ArrayList(sm.sprOrder.Values).ToArray());
+	}
+
+	[Fact]
 	public void MissingTextureIsNull()
 	{
 		TextureCtrl tc = new TextureCtrl();
@@ -35,5 +50,18 @@ public class SpriteTests : BoardBase
 		Assert.NotNull(tc.Add("Owner"));
 		tc.Reload("Owner", "NoSuchImage");
 		Assert.Null(tc.texlist["Owner"]);
+	}
+
+	[Fact]
+	public void ClosedDialogLeavesNoSprite()
+	{
+		Board();
+		H.Click("Btn_Title");
+		H.Wait(0.2f);
+		H.Click("Btn_SAVE");
+		Assert.Equal(eGAMEMODE.GM_SAVELOAD, Mode);
+		H.Key("Escape");
+		Assert.NotEqual(eGAMEMODE.GM_SAVELOAD, Mode);
+		foreach (string name in H.Game.SM.spr.Keys) Assert.DoesNotContain("#GM_SAVELOAD", name);
 	}
 }
