@@ -230,10 +230,13 @@ public class GUISpriteManager {
 				if(si.Info.PixelCheck == true){
 					int sx = (int)px - (si.Info.rx + si.Info.X); //idx №毎のスプライトのX座標
 					int sy = (int)py - (si.Info.ry + si.Info.Y); //idx №毎のスプライトのY座標
-					// This samples the texture at the sprite-local point, without the U/V or cell
-					// offset; pixels that are not fully opaque let the hit fall through to sprites
-					// behind.
-					Color col = si.Texture.GetPixel(sx,sy);
+					// This samples the texel drawn at the sprite-local point: the U/V and cell offset
+					// and the scale as in DoGUI, with the texture's rows running up from the bottom;
+					// pixels that are not fully opaque let the hit fall through to sprites behind.
+					int cell = si.Info.Type == eSpriteType.ST_BUTTON ? (int)si.Info.ButtonStat : si.Info.Cell + si.Info.AnimPos;
+					int tx = si.Info.U + (cell % si.Info.Col) * si.Info.CellWidth + (int)(sx / si.Info.scaleU);
+					int ty = si.Info.V + (cell / si.Info.Col) * si.Info.CellHeight + (int)(sy / si.Info.scaleV);
+					Color col = si.Texture.GetPixel(tx, si.Texture.height - 1 - ty);
 					if(col.a < 1.0f){
 						continue;
 					}

@@ -64,4 +64,18 @@ public class SpriteTests : BoardBase
 		Assert.NotEqual(eGAMEMODE.GM_SAVELOAD, Mode);
 		foreach (string name in H.Game.SM.spr.Keys) Assert.DoesNotContain("#GM_SAVELOAD", name);
 	}
+
+	[Fact]
+	public void CellIsPickedWhereItsImageIsOpaque()
+	{
+		Board();
+		// the tile mask's top rows are opaque only right of the middle, its bottom rows only left of it
+		Sprite cell = H.Find(Cell(2));
+		foreach (int[] p in new[] { new[] { 200, 24 }, new[] { 60, 110 } })
+		{
+			Input.SetMousePosition((cell.Info.rx + cell.Info.X + p[0]) * H.Game.rateW, Screen.height - (cell.Info.ry + cell.Info.Y + p[1]) * H.Game.rateH);
+			H.Frame();
+			Assert.Same(cell, H.Game.nowSprite);
+		}
+	}
 }
