@@ -89,15 +89,14 @@ public class CtrlSlider : Ctrl {
 			float y = pos.y - ((Sprite)(Slider)).Info.ry;
 			
 			if( Dir == eSlider.Horizontal ){
-				// Positions are clamped to the track ends; DoUpdate runs only for positions
-				// strictly inside, so reaching an end does not recompute value.
+				// Positions are clamped to the track ends, and value is recomputed from the
+				// knob's place, an end included.
 				if(x <= minPos){
 					Slider.Info.X = minPos;
 				}else if(maxPos < x){
 					Slider.Info.X = maxPos;
 				}else{
 					Slider.Info.X = (int)x;
-					DoUpdate ();
 				}
 			}else{
 				if(y <= minPos){
@@ -106,9 +105,9 @@ public class CtrlSlider : Ctrl {
 					Slider.Info.Y = maxPos;
 				}else{
 					Slider.Info.Y = (int)y;
-					DoUpdate ();
 				}
 			}
+			DoUpdate ();
 		}
 		
 		return true;

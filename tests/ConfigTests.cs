@@ -90,8 +90,10 @@ public class ConfigTests : ConfigBase
 			Sprite bg = H.Find("SliderBG_SE"), knob = H.Find("Slider_SE");
 			H.Drag("Slider_SE", 2000, 0);
 			Assert.Equal(bg.Info.X + bg.Info.Width - knob.Info.Width, knob.Info.X);
+			Assert.Equal(10, H.Game.sysInfo.SE_Volume);
 			H.Drag("Slider_SE", -2000, 0);
 			Assert.Equal(bg.Info.X, knob.Info.X);
+			Assert.Equal(0, H.Game.sysInfo.SE_Volume);
 		}
 	}
 }
