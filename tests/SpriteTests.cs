@@ -1,4 +1,6 @@
+using System;
 using System.Collections;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -69,9 +71,11 @@ public class SpriteTests : BoardBase
 	public void CellIsPickedWhereItsImageIsOpaque()
 	{
 		Board();
-		// the tile mask's top rows are opaque only right of the middle, its bottom rows only left of it
-		Sprite cell = H.Find(Cell(2));
-		foreach (int[] p in new[] { new[] { 200, 24 }, new[] { 60, 110 } })
+		// the cell nearest the screen's centre, away from the panels; the tile mask's upper rows are
+		// opaque only right of the middle, its lower rows only left of it
+		Sprite cell = Enumerable.Range(0, 54).Select(id => H.Find(Cell(id))).Where(c => c != null)
+			.OrderBy(c => Math.Abs(c.Info.rx + c.Info.X + 128 - 512) + Math.Abs(c.Info.ry + c.Info.Y + 80 - 288)).First();
+		foreach (int[] p in new[] { new[] { 190, 50 }, new[] { 65, 110 } })
 		{
 			Input.SetMousePosition((cell.Info.rx + cell.Info.X + p[0]) * H.Game.rateW, Screen.height - (cell.Info.ry + cell.Info.Y + p[1]) * H.Game.rateH);
 			H.Frame();
