@@ -131,14 +131,14 @@ public class GUISpriteManager {
 				GUI.color = col;
 				if(si.Texture == null){
 					Debug.Log(si.Info.Name + " Texture is null");
+				} else {
+					// The group clips to one cell, and the texture is shifted left and up so the
+					// chosen cell (Cell plus AnimPos, row by row across Col columns) lands at the origin.
+					GUI.DrawTexture(new Rect(-(si.Info.U + ((si.Info.Cell + si.Info.AnimPos) % si.Info.Col) * si.Info.CellWidth ) * rateW * si.Info.scaleU,
+					                         -(si.Info.V + ((si.Info.Cell + si.Info.AnimPos) / si.Info.Col) * si.Info.CellHeight ) * rateH * si.Info.scaleV,
+					                         si.Texture.width  * rateW * si.Info.scaleU,
+					                         si.Texture.height * rateH * si.Info.scaleV), si.Texture);
 				}
-
-				// The group clips to one cell, and the texture is shifted left and up so the
-				// chosen cell (Cell plus AnimPos, row by row across Col columns) lands at the origin.
-				GUI.DrawTexture(new Rect(-(si.Info.U + ((si.Info.Cell + si.Info.AnimPos) % si.Info.Col) * si.Info.CellWidth ) * rateW * si.Info.scaleU,
-				                         -(si.Info.V + ((si.Info.Cell + si.Info.AnimPos) / si.Info.Col) * si.Info.CellHeight ) * rateH * si.Info.scaleV,
-				                         si.Texture.width  * rateW * si.Info.scaleU,
-				                         si.Texture.height * rateH * si.Info.scaleV), si.Texture);
 
 				GUI.EndGroup();
 				now = Time.time;
@@ -167,10 +167,11 @@ public class GUISpriteManager {
 
 				col = new Color(si.Info.Red,si.Info.Green,si.Info.Blue,si.Info.Alpha * alpha);
 				GUI.color = col;
-				GUI.DrawTexture(new Rect(-(si.Info.U + (bno % si.Info.Col) * si.Info.CellWidth ) * rateW * si.Info.scaleU , 
-				                         -(si.Info.V + (bno / si.Info.Col) * si.Info.CellHeight) * rateH * si.Info.scaleV ,
-				                         si.Texture.width  * rateW * si.Info.scaleU, 
-				                         si.Texture.height * rateH * si.Info.scaleV), si.Texture);
+				if(si.Texture != null)
+					GUI.DrawTexture(new Rect(-(si.Info.U + (bno % si.Info.Col) * si.Info.CellWidth ) * rateW * si.Info.scaleU , 
+					                         -(si.Info.V + (bno / si.Info.Col) * si.Info.CellHeight) * rateH * si.Info.scaleV ,
+					                         si.Texture.width  * rateW * si.Info.scaleU, 
+					                         si.Texture.height * rateH * si.Info.scaleV), si.Texture);
 				GUI.EndGroup();
 				break;
 

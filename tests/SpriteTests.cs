@@ -52,6 +52,19 @@ public class SpriteTests : BoardBase
 		Assert.NotNull(tc.Add("Owner"));
 		tc.Reload("Owner", "NoSuchImage");
 		Assert.Null(tc.texlist["Owner"]);
+		// a sprite left without its image is skipped when drawn instead of throwing
+		GUISpriteManager sm = new GUISpriteManager();
+		sm.rateW = sm.rateH = 1;
+		sm.ScreenRect = new Rect(0, 0, 1024, 576);
+		foreach (eSpriteType type in new[] { eSpriteType.ST_PLANE, eSpriteType.ST_BUTTON })
+		{
+			Sprite s = new Sprite();
+			s.Info = new SpriteInfo();
+			s.Info.Name = type + "#M"; s.Info.Type = type; s.Info.Visible = true; s.Info.Width = s.Info.Height = 10;
+			s.Texture = (Texture2D)tc.texlist["Owner"];
+			sm.CreateSprite(s);
+		}
+		sm.DoGUI();
 	}
 
 	[Fact]
