@@ -30,6 +30,14 @@ public abstract class BoardBase : HostTest
 
 	protected void Roll(int n) { H.Key("Alpha" + n); H.Click("DiceBtn"); }
 
+	/// <summary>The human rolls 3 and declines the land there, so the next player's turn begins.</summary>
+	protected void PassFirstTurn()
+	{
+		Roll(3);
+		WaitFor(() => Mode == eGAMEMODE.GM_YSENODLG);
+		H.Click("Btn_NO");
+	}
+
 	/// <summary>Runs frames until the condition holds, answering No to the human's questions.</summary>
 	protected void Until(Func<bool> done)
 	{
@@ -254,9 +262,7 @@ public class BoardExtrasRuleTests : BoardBase
 	public void PlayerWithNoLandIsOutWhenASlipTakesPower()
 	{
 		Board();
-		Roll(3);
-		WaitFor(() => Mode == eGAMEMODE.GM_YSENODLG);
-		H.Click("Btn_NO");
+		PassFirstTurn();
 		// The computer draws the slip by which every other player pays it 100; the human has 50
 		// and no land.
 		A(Home(0)).Owner = 0;

@@ -50,9 +50,7 @@ public class FreeGameRules : FreeGameTest
 	public void ComputerMovesAndBuysOnItsOwn()
 	{
 		Board();
-		Roll(3);
-		WaitFor(() => Mode == eGAMEMODE.GM_YSENODLG);
-		H.Click("Btn_NO");
+		PassFirstTurn();
 		PlayerInfo com = P(1);
 		com.AutoDice = false;
 		int target = Ahead(com.IncomePoint, 3);
@@ -66,9 +64,7 @@ public class FreeGameRules : FreeGameTest
 	public void ComputerTalismanReservesTheRollToAnItem()
 	{
 		Board();
-		Roll(3);
-		WaitFor(() => Mode == eGAMEMODE.GM_YSENODLG);
-		H.Click("Btn_NO");
+		PassFirstTurn();
 		PlayerInfo com = P(1);
 		Place(1, 10);
 		AreaInfo target = A(Ahead(10, 4));
@@ -84,9 +80,7 @@ public class FreeGameRules : FreeGameTest
 	public void ComputerQuakeChargesTheOwners()
 	{
 		Board();
-		Roll(3);
-		WaitFor(() => Mode == eGAMEMODE.GM_YSENODLG);
-		H.Click("Btn_NO");
+		PassFirstTurn();
 		Place(1, 51);
 		P(1).AutoDice = false;
 		P(1).DiceUseNum = 2;	// two dice, so that any character can roll the 2 to the accident slip cell
@@ -146,9 +140,7 @@ public class FreeGameRules : FreeGameTest
 		last.Mana = 0;
 		last.Left = 0;
 		last.AutoDice = false;
-		Roll(3);
-		WaitFor(() => Mode == eGAMEMODE.GM_YSENODLG);
-		H.Click("Btn_NO");
+		PassFirstTurn();
 		H.Key("Alpha3");
 		WaitFor(() => H.Find("WinLbl") != null && H.Find("WinLbl").Info.X == (1024 - 512) / 2);
 		WaitFor(() => Mode == eGAMEMODE.GM_TITLEMENU);
