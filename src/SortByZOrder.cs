@@ -3,7 +3,7 @@ using System.Collections;	// ArrayList
 /// <summary>
 /// Sorts by ascending Z. The subtraction assumes Z values well away from the int limits.
 /// </summary>
-public class SortByZoder : IComparer
+public class SortByZOrder : IComparer
 {
 	static SpriteInfo si1;
 	static SpriteInfo si2;
