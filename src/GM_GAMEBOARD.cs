@@ -399,7 +399,7 @@ public class GM_GAMEBOARD : GameMode
         calcStatus();
 
         // Shows the current state in the manager's extra message line.
-        gameMgr.AddtionalMsg = "stat:" + tohopoly.gi.stat;
+        gameMgr.AdditionalMsg = "stat:" + tohopoly.gi.stat;
 
         // キャラの位置を決める
         for (int i = 0; i < GI.entryInfo.Count; i++)

@@ -56,7 +56,7 @@ public class GM_LOBBY : GameMode
 
     public override void OnUpdate()
     {
-        gameMgr.AddtionalMsg = Network.peerType.ToString();
+        gameMgr.AdditionalMsg = Network.peerType.ToString();
         
         /// TestingNetwork
         if (!doneTesting)

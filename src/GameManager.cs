@@ -48,7 +48,7 @@ public class GameManager : MonoBehaviour {
 	public trig OnFormOK;
 	public trig OnFormNG;
 	public ReturnValue returnValue;
-	public string AddtionalMsg;
+	public string AdditionalMsg;
 
 	public ScriptCtrl scrCtrl = new ScriptCtrl();
 
@@ -441,7 +441,7 @@ public class GameManager : MonoBehaviour {
 		
 		if(nowSprite!=null)
 		{
-			SM.DebugLine="SprNum = " +SM.spr.Count +" NowSpr = " +nowSprite.Info.Name +"TexNum = " +SM.texCtrl.texlist.Count +" " +AddtionalMsg;
+			SM.DebugLine="SprNum = " +SM.spr.Count +" NowSpr = " +nowSprite.Info.Name +"TexNum = " +SM.texCtrl.texlist.Count +" " +AdditionalMsg;
 		}
 		
 		if( (nowSprite != null) && (nowSprite.Info.Type==eSpriteType.ST_BUTTON) ) nowSprite.Info.ButtonStat=eButtonState.HOVERED;
