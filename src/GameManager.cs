@@ -232,10 +232,10 @@ public class GameManager : MonoBehaviour {
 		return ret;
 	}
 	
-	public void CreateMode(string classname,string resistName,string sprdef)
+	public void CreateMode(string classname,string registName,string sprdef)
 	{
 		Debug.Log("classname " +classname);
-		Debug.Log("resistName " +resistName);
+		Debug.Log("registName " +registName);
 		Debug.Log("sprdef " +sprdef);
 		string  tmpclass=classname.Substring(3); // 先頭"GM_"の3文字を削除
 		Type type =GetTypeFromName("GM_" +tmpclass.ToUpper());
@@ -245,7 +245,7 @@ public class GameManager : MonoBehaviour {
 		gm.sprDefFile=(TextAsset)Resources.Load(sprdef);
 		gm.gameMgr=this;
 
-		eGAMEMODE md=(eGAMEMODE)Enum.Parse(Type.GetType("eGAMEMODE"),resistName.ToUpper());
+		eGAMEMODE md=(eGAMEMODE)Enum.Parse(Type.GetType("eGAMEMODE"),registName.ToUpper());
 		gm.thisMode=md;
 		modeTable[md]=gm;
 		gm.ModeName=sprdef.Substring(sprdef.LastIndexOf("/")+1);
