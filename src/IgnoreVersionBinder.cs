@@ -2,7 +2,7 @@ using UnityEngine;
 using System;
 using System.Runtime.Serialization;
 
-public class IgnoreVersionBinder : System.Runtime.Serialization.SerializationBinder
+public class IgnoreVersionBinder : SerializationBinder
 {
 	public IgnoreVersionBinder() {
 	}
@@ -22,8 +22,7 @@ public class IgnoreVersionBinder : System.Runtime.Serialization.SerializationBin
 			typeName = typeName.Remove(start, last - start);
 		}
 		// Returns null instead of throwing when the name does not resolve.
-		System.Type TarType = System.Type.GetType( typeName, false );
-		return TarType;
+		return Type.GetType( typeName, false );
 	}
 	
 }
