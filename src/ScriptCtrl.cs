@@ -312,7 +312,7 @@ public class ScriptCtrl {
 			if( a.IndexOf(key+" ")== 0 )
 			{
 				// いまあるのを使ってみる
-				UnityEngine.Debug.Log( "SCR : " + a );
+				Debug.Log( "SCR : " + a );
 				ScriptFunc	func = (ScriptFunc)scrFunc[key];
 				bRet = func( a.Substring(a.IndexOf(" ")+ 1) );
 				break;
