@@ -85,8 +85,8 @@ public class CtrlSlider : Ctrl {
 			Vector3 pos = (Vector3)obj;
 			// Subtracts the sprite's rx/ry offset so the knob keeps its grab point instead of
 			// jumping under the cursor.
-			float x = pos.x - ((Sprite)(Slider)).Info.rx;
-			float y = pos.y - ((Sprite)(Slider)).Info.ry;
+			float x = pos.x - Slider.Info.rx;
+			float y = pos.y - Slider.Info.ry;
 			
 			if( Dir == eSlider.Horizontal ){
 				// Positions are clamped to the track ends, and value is recomputed from the
@@ -141,11 +141,11 @@ public class CtrlSlider : Ctrl {
 			if(this.min != this.max){
 				// Offset from Left, for example track 100 to 280, range 0 to 10 and value 5 give X
 				// = 100 + 180*5/10 = 190.
-				Slider.Info.X = (int)(this.Left + (float)((this.maxPos - this.minPos) * (this.value - this.min)) / (float)(this.max - this.min));
+				Slider.Info.X = (int)(this.Left + (float)((this.maxPos - this.minPos) * (this.value - this.min)) / (this.max - this.min));
 			}
 		}else{
 			if(this.min != this.max){
-				Slider.Info.Y = (int)(this.Top + (float)((this.maxPos - this.minPos) * (this.value - this.min)) / (float)(this.max - this.min));
+				Slider.Info.Y = (int)(this.Top + (float)((this.maxPos - this.minPos) * (this.value - this.min)) / (this.max - this.min));
 			}
 		}
 	}
@@ -156,11 +156,11 @@ public class CtrlSlider : Ctrl {
 			if(this.minPos != this.maxPos){
 				// Inverse of UpdateSlider; the cast truncates, so X 190 on track 100 to 280 with
 				// range 0 to 10 gives 5.
-				value = (int)((float)(Slider.Info.X - this.minPos) / (float)(this.maxPos - this.minPos) * (this.max - this.min)) + this.min;
+				value = (int)((float)(Slider.Info.X - this.minPos) / (this.maxPos - this.minPos) * (this.max - this.min)) + this.min;
 			}
 		}else{
 			if(this.minPos != this.maxPos){
-				value = (int)((float)(Slider.Info.Y - this.minPos) / (float)(this.maxPos - this.minPos) * (this.max - this.min)) + this.min;
+				value = (int)((float)(Slider.Info.Y - this.minPos) / (this.maxPos - this.minPos) * (this.max - this.min)) + this.min;
 			}
 		}
 		// OnChange fires only when the integer value actually changes, never on every mouse move.

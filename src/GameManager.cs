@@ -163,8 +163,8 @@ public class GameManager : MonoBehaviour {
 		scrWidth=Screen.width;
 		scrHeight=Screen.height;
 
-		SM.rateW=(float)scrWidth / (float)idWidth;
-		SM.rateH=(float)scrHeight / (float)idHeight;
+		SM.rateW=(float)scrWidth / idWidth;
+		SM.rateH=(float)scrHeight / idHeight;
 		
 		SM.idWidth=this.idWidth;
 		SM.idHeight=this.idHeight;

@@ -106,8 +106,8 @@ public class Sprite
 	public void setScale( int w, int h ) {
 		Info.UW = w;
 		Info.VH = h;
-		Info.scaleU = (float)Info.Width / (float)Info.UW;
-		Info.scaleV = (float)Info.Height / (float)Info.VH;
+		Info.scaleU = (float)Info.Width / Info.UW;
+		Info.scaleV = (float)Info.Height / Info.VH;
 	}
 	/// <summary>
 	/// w and h are fractions of the texture size, so Texture must be set.
@@ -116,8 +116,8 @@ public class Sprite
 	{
 		Info.UW = (int)(Texture.width * w);
 		Info.VH = (int)(Texture.height * h);
-		Info.scaleU = (float)Info.Width / (float)Info.UW;
-		Info.scaleV = (float)Info.Height / (float)Info.VH;
+		Info.scaleU = (float)Info.Width / Info.UW;
+		Info.scaleV = (float)Info.Height / Info.VH;
 	}
 	
 

@@ -84,7 +84,7 @@ public class TextDraw
 
 			MessageText s = new MessageText();
 
-			s.attr = (byte)0;
+			s.attr = 0;
 			s.attr |= (byte)((int)sz << 3);
 
 			int bb;
@@ -115,9 +115,9 @@ public class TextDraw
 					case "COLOR":
 						int from = param.IndexOf('#') + 1;
 						if (from > 0) {
-							float rr = (float)Convert.ToInt32(param.Substring(from,2), 16) / (float)255;
-							float gg = (float)Convert.ToInt32(param.Substring(from+2,2), 16) / (float)255;
-							float bbb = (float)Convert.ToInt32(param.Substring(from+4,2), 16) / (float)255;
+							float rr = (float)Convert.ToInt32(param.Substring(from,2), 16) / 255;
+							float gg = (float)Convert.ToInt32(param.Substring(from+2,2), 16) / 255;
+							float bbb = (float)Convert.ToInt32(param.Substring(from+4,2), 16) / 255;
 							col = new Color( rr, gg, bbb, 1.0f );
 						}
 						break;

@@ -14,7 +14,7 @@ public class TextureCtrl {
 
 	public void debugTex() {
 		string str = string.Empty;
-		foreach (string key in ((Hashtable)texlist).Keys)
+		foreach (string key in texlist.Keys)
 		{
 			str = str + key + " |";
 		}
@@ -134,7 +134,7 @@ public class TextureCtrl {
 
 		Texture2D _tex;
 
-		if(((Hashtable)texlist).ContainsKey(name)==true) {
+		if(texlist.ContainsKey(name)==true) {
 
 			_tex = (Texture2D)texlist[name];
 
@@ -149,7 +149,7 @@ public class TextureCtrl {
 				_tex = new Texture2D (100, 100);
 				_tex.LoadImage (GZipStorage.UnPack (filename, fname));
 				
-				((Hashtable)texlist).Add (name, _tex);
+				texlist.Add (name, _tex);
 				Debug.Log ("TextureCtrl Load from Storage : " + name + " " + _tex.width + " " + _tex.height);
 			} else {
 				_tex = Resources.Load ("Graph/" + name, typeof(Texture2D)) as Texture2D;
@@ -159,7 +159,7 @@ public class TextureCtrl {
 				} else {
 					Debug.Log ("TextureCtrl Load : " + name + " " + _tex.width + " " + _tex.height);
 				}
-				((Hashtable)texlist).Add (name, _tex);
+				texlist.Add (name, _tex);
 
 			}
 		}
