@@ -12,7 +12,7 @@ public class GUISpriteManager {
 	public SortedList sprOrder = new SortedList();
     public Texture2D samp;
     public Font[] font;
-    public int[] fontHeight = new int[4];
+    public int[] fontHeight = new int[(int)eFONTSIZE.FS_MAX];
     public string DebugLine = null;
     public Rect ScreenRect;
 	
@@ -22,10 +22,10 @@ public class GUISpriteManager {
 	{
 		alpha = 1f;
 
-        fontHeight[0] = 12;
-        fontHeight[1] = 16;
-        fontHeight[2] = 24;
-        fontHeight[3] = 32;
+        fontHeight[0] = (int)eFONTHEIGHT.SMALL;
+        fontHeight[1] = (int)eFONTHEIGHT.NORMAL;
+        fontHeight[2] = (int)eFONTHEIGHT.LARGE;
+        fontHeight[3] = (int)eFONTHEIGHT.HUGE;
     }
 	
 	public string MakeSprOrderName(Sprite s){

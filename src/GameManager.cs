@@ -30,7 +30,7 @@ public class GameManager : MonoBehaviour {
 
 	protected float nowWheel=0;
 	public Vector3 nowCursor;
-	public BitArray MouseButtonStat=new BitArray(5);
+	public BitArray MouseButtonStat=new BitArray((int)eMouseButtonStat.MS_MAX);
 
 	public GUISpriteManager SM = new GUISpriteManager();
 

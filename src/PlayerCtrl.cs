@@ -63,7 +63,7 @@ public class PlayerInfo
 	public short		StoryOpen;
 	public short		StartX;
 	public short		StartY;
-	public int[]		item = new int[4]; // 装備中のアイテム
+	public int[]		item = new int[(int)eGB_Const.MAX_ITEM]; // 装備中のアイテム
 	public int			prevX;
 	public int			prevY;
 	
@@ -80,7 +80,7 @@ public class PlayerInfo
 	public PlayerInfo()
 	{
 		// ID付与
-		item = new int[4];
+		item = new int[(int)eGB_Const.MAX_ITEM];
 		ID = 0;
 		// -1 means no area is held.
 		IncomePoint = -1;

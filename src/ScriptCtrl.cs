@@ -230,7 +230,7 @@ public class ScriptCtrl {
 
 		string[]	tests2 = new string[]{"=",  "<",  ">"};
 		for( int i=0 ; i<tests2.Length ; i++)
-			equ = equ.Replace(tests2[i], " $"+(50+i).ToString("D2")+" ");
+			equ = equ.Replace(tests2[i], " $"+((int)eEquMode.LET+i).ToString("D2")+" ");
 
 		
 		string[]	ss = equ.Split(delimit);
