@@ -49,7 +49,7 @@ public class TextDraw
 		foreach (MessageText m in msgs)
 		{
 			// 改行
-			if ((m.attr & 0x001) == 0x001) {
+			if ((m.attr & (int)eTEXTATTRIBUTE.TA_LINEFEED) == (int)eTEXTATTRIBUTE.TA_LINEFEED) {
 				// A break ends the current row and opens a new one, where the text after the tag
 				// follows. The flexible spaces center each row.
 				GUILayout.FlexibleSpace();
@@ -140,25 +140,25 @@ public class TextDraw
 				// If a tag holds several keywords, only the last recognized command takes effect.
 				switch(cmd) {
 				case eMLCommand.MLCMD_LF:
-					bb = ~0x001;
+					bb = ~(int)eTEXTATTRIBUTE.TAMASK_FEED;
 					s.attr &= (byte)bb;
-					s.attr |= 0x001;
+					s.attr |= (byte)eTEXTATTRIBUTE.TA_LINEFEED;
 					break;
 				case eMLCommand.MLCMD_FONT:
 					s.color = col;
-					bb = ~0x038;
+					bb = ~(int)eTEXTATTRIBUTE.TAMASK_SIZE;
 					s.attr &= (byte)bb;
 					s.attr |= (byte)(size<<3);
 					break;
 				case eMLCommand.MLCMD_BOLD:
 					bb = ~0x007;
 					s.attr &= (byte)bb;
-					s.attr |= 0x002;
+					s.attr |= (byte)eTEXTATTRIBUTE.TA_BOLD;
 					break;
 				case eMLCommand.MLCMD_ITALIC:
 					bb = ~0x007;
 					s.attr &= (byte)bb;
-					s.attr |= 0x004;
+					s.attr |= (byte)eTEXTATTRIBUTE.TA_ITALIC;
 					break;
 				}
 
