@@ -42,8 +42,7 @@ public class GUISpriteManager {
 	public int CreateSprite(Sprite si)
 	{
 		spr[si.Info.Name] = si;
-		string sn = MakeSprOrderName( si );
-		sprOrder[sn] = si;
+		sprOrder[MakeSprOrderName( si )] = si;
 		return -1;
 	}
 	
