@@ -7,7 +7,7 @@ using UnityEngine;
 public class GM_LOGO : GameMode {
 	float timer;
 	eLOGO_STEP step;
-	UnityEngine.MovieTexture movTexture;
+	MovieTexture movTexture;
 
 	public GM_LOGO()
 	{
@@ -19,7 +19,7 @@ public class GM_LOGO : GameMode {
 		step = eLOGO_STEP.lsDISP_LOGO;	
 		timer = Time.time;
 		getSpr( "LOGO").Info.Visible = false;
-        movTexture = (UnityEngine.MovieTexture)Resources.Load("Movie/sw_logo");
+        movTexture = (MovieTexture)Resources.Load("Movie/sw_logo");
 	    // Without the logo movie OnUpdate goes on to the warning at once.
 	    if ( movTexture == null) { Debug.Log("movTexture is null"); return;}
 	    gameMgr.setMovieTexture(movTexture);
@@ -71,7 +71,7 @@ public class GM_LOGO : GameMode {
 			// The opening movie is loaded at this step, on a single frame, and play is checked
 			// from the next frame.
 			case eLOGO_STEP.lsPLAY_MOVIE:
-                movTexture = (UnityEngine.MovieTexture)Resources.Load("Movie/opmv");
+                movTexture = (MovieTexture)Resources.Load("Movie/opmv");
 				// Without the opening movie lsWAIT_MOVIE goes on to the title at once.
 				if ( movTexture != null)
 				{

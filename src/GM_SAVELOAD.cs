@@ -25,14 +25,14 @@ public class GM_SAVELOAD : GameMode
 
 		// Thirty-two files named Save00 to Save31 live here, eight per page over four pages. The
 		// page opened first is the one holding the most recently written save.
-		string [] files = System.IO.Directory.GetFiles(Application.persistentDataPath + "/TohoSave/");
+		string [] files = Directory.GetFiles(Application.persistentDataPath + "/TohoSave/");
 		DateTime max = DateTime.MinValue;
 		
 		foreach(string f in files) {
 			// Only names ending in "/Save" plus two digits match, which keeps the Thumb files and
 			// temp out. Example: ".../Save13" gives p = 13, so page 13 / 8 = 1.
 			if (f.IndexOf ("/Save") == f.Length - 7) {
-				DateTime dt = System.IO.File.GetLastWriteTime(f);
+				DateTime dt = File.GetLastWriteTime(f);
 				if (DateTime.Compare (max, dt) < 0) {
 					max = dt;
 					// The slot is taken from the last two characters, so the name must end in two
@@ -175,14 +175,14 @@ public class GM_SAVELOAD : GameMode
 		if (n<0) {
 			for (int i=0; i < 32; i++) {
 				string path = Application.persistentDataPath + "/TohoSave/Save" + i.ToString("D2");
-				System.IO.FileInfo fileinfo = new System.IO.FileInfo(path);
+				FileInfo fileinfo = new FileInfo(path);
 		
 				if (fileinfo.Exists)
 					c++;
 			}
 		} else {
 			string path = Application.persistentDataPath + "/TohoSave/Save" + n.ToString("D2");
-			System.IO.FileInfo fileinfo = new System.IO.FileInfo(path);
+			FileInfo fileinfo = new FileInfo(path);
 	
 			if (fileinfo.Exists)
 				c++;		
@@ -244,7 +244,7 @@ public class GM_SAVELOAD : GameMode
 		string documentPath = Application.persistentDataPath;
 		// This copies a thumbnail that must already have been written as temp. The copy is
 		// overwritten if present, and File.Copy throws if temp is missing.
-		System.IO.File.Copy (documentPath + "/TohoSave/temp.", Application.persistentDataPath + "/TohoSave/Thumb" + saveNum.ToString("D2") + ".", true);
+		File.Copy (documentPath + "/TohoSave/temp.", Application.persistentDataPath + "/TohoSave/Thumb" + saveNum.ToString("D2") + ".", true);
 	}
 	
 	// 選択ページの開きかえ

@@ -231,32 +231,32 @@ public class TOHOPOLY  : NetGameManager {
         XmlDocument doc = new XmlDocument();
         doc.LoadXml(xml.text);
 
-        XmlSerializer serializer = new System.Xml.Serialization.XmlSerializer(typeof(PlayerInfo[]), new XmlRootAttribute("Player"));
+        XmlSerializer serializer = new XmlSerializer(typeof(PlayerInfo[]), new XmlRootAttribute("Player"));
         playerInfo = serializer.Deserialize(new XmlNodeReader(doc)) as PlayerInfo[];
 
         xml = (TextAsset)Resources.Load("Text/Area");
         doc = new XmlDocument();
         doc.LoadXml(xml.text);
 
-        serializer = new System.Xml.Serialization.XmlSerializer(typeof(AreaInfo[]), new XmlRootAttribute("Area"));
+        serializer = new XmlSerializer(typeof(AreaInfo[]), new XmlRootAttribute("Area"));
         areaInfo = serializer.Deserialize(new XmlNodeReader(doc)) as AreaInfo[];
 
         xml = (TextAsset)Resources.Load("Text/Lang");
         doc = new XmlDocument();
         doc.LoadXml(xml.text);
-        serializer = new System.Xml.Serialization.XmlSerializer(typeof(LangMsg[]), new XmlRootAttribute("Lang"));
+        serializer = new XmlSerializer(typeof(LangMsg[]), new XmlRootAttribute("Lang"));
         langMsg = serializer.Deserialize(new XmlNodeReader(doc)) as LangMsg[];
 
         xml = (TextAsset)Resources.Load("Text/Tmpl_Srf");
         doc = new XmlDocument();
         doc.LoadXml(xml.text);
-        serializer = new System.Xml.Serialization.XmlSerializer(typeof(TmplSrfInfo[]), new XmlRootAttribute("Tmpl_Srf"));
+        serializer = new XmlSerializer(typeof(TmplSrfInfo[]), new XmlRootAttribute("Tmpl_Srf"));
         TmplSrf = serializer.Deserialize(new XmlNodeReader(doc)) as TmplSrfInfo[];
 
         xml = (TextAsset)Resources.Load("Text/BGM");
         doc = new XmlDocument();
         doc.LoadXml(xml.text);
-        serializer = new System.Xml.Serialization.XmlSerializer(typeof(BGMInfo[]), new XmlRootAttribute("BGM"));
+        serializer = new XmlSerializer(typeof(BGMInfo[]), new XmlRootAttribute("BGM"));
         BGM = serializer.Deserialize(new XmlNodeReader(doc)) as BGMInfo[];
 
         // Runs after Player and Tmpl_Srf are loaded, because it grows those arrays to fit
@@ -533,7 +533,7 @@ public class TOHOPOLY  : NetGameManager {
                 string xml = System.Text.Encoding.UTF8.GetString(o);
                 XmlDocument doc = new XmlDocument();
                 doc.LoadXml(xml);
-                XmlSerializer serializer = new System.Xml.Serialization.XmlSerializer(typeof(PlayerInfo[]), new XmlRootAttribute("Player"));
+                XmlSerializer serializer = new XmlSerializer(typeof(PlayerInfo[]), new XmlRootAttribute("Player"));
                 PlayerInfo [] pj = serializer.Deserialize(new XmlNodeReader(doc)) as PlayerInfo[];
                 
                 // Only the first record of the archive's list is used.
@@ -563,7 +563,7 @@ public class TOHOPOLY  : NetGameManager {
                 string xml = System.Text.Encoding.UTF8.GetString(o);
                 XmlDocument doc = new XmlDocument();
                 doc.LoadXml(xml);
-                XmlSerializer serializer = new System.Xml.Serialization.XmlSerializer(typeof(TmplSrfInfo[]), new XmlRootAttribute("Tmpl_Srf"));
+                XmlSerializer serializer = new XmlSerializer(typeof(TmplSrfInfo[]), new XmlRootAttribute("Tmpl_Srf"));
                 TmplSrfInfo [] tj = serializer.Deserialize(new XmlNodeReader(doc)) as TmplSrfInfo[];
                 
                 TmplSrf[p-1] = tj[0];
