@@ -432,14 +432,14 @@ public class GM_ADV : GameMode
 		sp.Info.UW = sp.Texture.width;
 		sp.Info.VH = sp.Texture.height;
 		// Scales the loaded texture to the sprite's fixed display size.
-		sp.Info.scaleU = (float)sp.Info.Width / (float)sp.Info.UW;
-		sp.Info.scaleV = (float)sp.Info.Height / (float)sp.Info.VH;
+		sp.Info.scaleU = (float)sp.Info.Width / sp.Info.UW;
+		sp.Info.scaleV = (float)sp.Info.Height / sp.Info.VH;
 		sp.Info.Visible = true;
 		// alpha is a percentage, so 50 sets each of red, green and blue to 0.5 and darkens the
 		// portrait without making it transparent.
-		sp.Info.Red = (float)(alpha / (float)100);
-		sp.Info.Blue = (float)(alpha / (float)100);
-		sp.Info.Green = (float)(alpha / (float)100);
+		sp.Info.Red = alpha / (float)100;
+		sp.Info.Blue = alpha / (float)100;
+		sp.Info.Green = alpha / (float)100;
 	}
 	
 	public void ColorStand( int layer,  int r,  int g,  int b )
@@ -449,9 +449,9 @@ public class GM_ADV : GameMode
 		Sprite sp = getSpr ( nmstd );
 		if ( sp == null )
 			return;
-		sp.Info.Red = (float)(r / 255f);
-		sp.Info.Green = (float)(g / 255f);
-		sp.Info.Blue = (float)(b / 255f);
+		sp.Info.Red = r / 255f;
+		sp.Info.Green = g / 255f;
+		sp.Info.Blue = b / 255f;
 	}
 	
 	/// <summary>

@@ -89,7 +89,7 @@ public class GM_MIKUJI : GameMode {
 
 	public bool TutuOnMouseMove(object obj) {
 		if (!bAuto) {
-			Sprite tt = (Sprite)getSpr("Tutu");
+			Sprite tt = getSpr("Tutu");
 			if (tt.bDrag) {
 				Vector3 diff = ((Vector3)obj) - tt.DragPos;
 				int tx = tt.Info.X + (int)diff.x;

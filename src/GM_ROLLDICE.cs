@@ -160,7 +160,7 @@ public class GM_ROLLDICE : GameMode
 			v[i] = s * v[i];
 			getSpr("Dice" + (i + 1)).Info.Visible = true;
 			getSpr("Dice" + (i + 1)).setEnabled(true);
-			r[i] = new Rect((float)20, (float)20, (float)40, (float)40);
+			r[i] = new Rect(20, 20, 40, 40);
 		}
 		gameMgr.PlaySe("se003", false);
 	}

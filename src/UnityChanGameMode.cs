@@ -626,8 +626,8 @@ public class GM_CHARASELECT : GameMode
 		sp.Info.VH = sp.Texture.height;
 		// Scales the texture to fit the sprite's fixed size, e.g. a 256-pixel texture in a
 		// 512-wide sprite gives scaleU 2.
-		sp.Info.scaleU = (float)sp.Info.Width/(float)sp.Info.UW;
-		sp.Info.scaleV = (float)sp.Info.Height/(float)sp.Info.VH;
+		sp.Info.scaleU = (float)sp.Info.Width/sp.Info.UW;
+		sp.Info.scaleV = (float)sp.Info.Height/sp.Info.VH;
 		Debug.Log("uw " + sp.Info.UW + " vh " + sp.Info.VH + " scU " + sp.Info.scaleU + " scV " + sp.Info.scaleV);
 
 		no = getIndex2CharaID(nowLPage);
@@ -639,8 +639,8 @@ public class GM_CHARASELECT : GameMode
 		sp.Texture = (Texture2D)gameMgr.SM.texCtrl.texlist["CharaSel01B"];
 		sp.Info.UW = sp.Texture.width;
 		sp.Info.VH = sp.Texture.height;
-		sp.Info.scaleU = (float)sp.Info.Width/(float)sp.Info.UW;
-		sp.Info.scaleV = (float)sp.Info.Height/(float)sp.Info.VH;
+		sp.Info.scaleU = (float)sp.Info.Width/sp.Info.UW;
+		sp.Info.scaleV = (float)sp.Info.Height/sp.Info.VH;
 
 		no = getIndex2CharaID(nowRPage);
 		fnameImg = "CharaSel" + no.ToString("D2") + "B";
@@ -651,8 +651,8 @@ public class GM_CHARASELECT : GameMode
 		sp.Texture = (Texture2D)gameMgr.SM.texCtrl.texlist["CharaSel02B"];
 		sp.Info.UW = sp.Texture.width;
 		sp.Info.VH = sp.Texture.height;
-		sp.Info.scaleU = (float)sp.Info.Width/(float)sp.Info.UW;
-		sp.Info.scaleV = (float)sp.Info.Height/(float)sp.Info.VH;
+		sp.Info.scaleU = (float)sp.Info.Width/sp.Info.UW;
+		sp.Info.scaleV = (float)sp.Info.Height/sp.Info.VH;
 	}
 	public void updateWaku()
 	{
