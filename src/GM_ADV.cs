@@ -36,7 +36,7 @@ public class GM_ADV : GameMode
 	
 	public GM_ADV()
 	{
-		UID = 8;
+		UID = (int)eGAMEMODE.GM_ADV;
 	}
 	
 	public override void OnStart ()

@@ -15,7 +15,7 @@ public class GM_MIKUJI : GameMode {
 	int _Cheat = -1;
 
 	public GM_MIKUJI() {
-		UID = 12;
+		UID = (int)eGAMEMODE.GM_MIKUJI;
 	}
 
 	public override void OnStart() {

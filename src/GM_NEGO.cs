@@ -17,7 +17,7 @@ public class GM_NEGO : GameMode {
     ArrayList	araID2 = new ArrayList();
 
 	public GM_NEGO() {
-		UID = 28;
+		UID = (int)eGAMEMODE.GM_NEGO;
 	}
 
 	public override void OnStart() {

@@ -5,7 +5,7 @@ using UnityEngine;
 /// </summary>
 public class GM_OKDLG : GameMode {
 	public GM_OKDLG() {
-		UID = 15;
+		UID = (int)eGAMEMODE.GM_OKDLG;
 	}
 
 	public override void OnStart() {

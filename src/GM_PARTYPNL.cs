@@ -54,7 +54,7 @@ public class GM_PARTYPNL : GameMode {
 	private PartyEntry partyInfo;
 
 	public GM_PARTYPNL() {
-		UID = 26;
+		UID = (int)eGAMEMODE.GM_PARTYPNL;
 	}
 
 	public override void OnStart() {

@@ -24,7 +24,7 @@ public class GM_ROLLDICE : GameMode
 
 	public GM_ROLLDICE()
 	{
-		UID = 4;
+		UID = (int)eGAMEMODE.GM_ROLLDICE;
 	}
 
 	public override void OnStart()

@@ -15,7 +15,7 @@ public class GM_SAVELOAD : GameMode
 	private eSaveStat stat;
 	
 	public GM_SAVELOAD (): base() {
-		UID = 5f;
+		UID = (int)eGAMEMODE.GM_SAVELOAD;
 	}
 
 	public override void OnStart()

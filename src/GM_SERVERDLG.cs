@@ -4,7 +4,7 @@ using UnityEngine;
 public class GM_SERVERDLG : GameMode
 {
 	public GM_SERVERDLG():base() {
-		UID = 23;
+		UID = (int)eGAMEMODE.GM_SERVERDLG;
 	}
 
 	public override void OnStart()

@@ -8,7 +8,7 @@ public class GM_SRF : GameMode
 	private float sTime;
 
 	public GM_SRF ():base() {
-		UID = 17f;
+		UID = (int)eGAMEMODE.GM_SRF;
 	}
 
 	public override void OnStart ()

@@ -4,7 +4,7 @@ using UnityEngine;
 public class GM_SYSDLG : GameMode
 {
 	public GM_SYSDLG ():base() {
-		UID = 19f;
+		UID = (int)eGAMEMODE.GM_SYSDLG;
 	}
 
 	public override void OnStart ()

@@ -21,7 +21,7 @@ public class GM_TWITTERDLG : GameMode
 
 	// コンストラクタ
 	public GM_TWITTERDLG() {
-		UID = 22;
+		UID = (int)eGAMEMODE.GM_TWITTERDLG;
 	}
 
 	// 初期化

@@ -12,7 +12,7 @@ public class GM_YSENODLG : GameMode
 
 	// コンストラクタ
 	public GM_YSENODLG() {
-		UID = 14;
+		UID = (int)eGAMEMODE.GM_YSENODLG;
 	}
 
 	// 初期化

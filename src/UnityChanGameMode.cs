@@ -16,7 +16,7 @@ public class GM_ASKWHICH : GameMode
 
 	public GM_ASKWHICH()
 	{
-		UID = 10;	// ユニークID
+		UID = (int)eGAMEMODE.GM_ASKWHICH;	// ユニークID
 	}
 
 
@@ -196,7 +196,7 @@ public class GM_CHARASELECT : GameMode
 	TOHOPOLY tohopoly;
 	public GM_CHARASELECT()
 	{
-		UID = 2;	// ユニークID
+		UID = (int)eGAMEMODE.GM_CHARASELECT;	// ユニークID
 	}
 	GameInfo GI{
 		get{
@@ -764,7 +764,7 @@ public class GM_CONFIG : GameMode
 
 	public GM_CONFIG()
 	{
-		UID = 6;	// ユニークID
+		UID = (int)eGAMEMODE.GM_CONFIG;	// ユニークID
 	}
 
 	//------------------------------------------------------------//
@@ -934,7 +934,7 @@ public class GM_COMMPNL : GameMode
 {
 	public GM_COMMPNL()
 	{
-		UID = 25;	// ユニークID
+		UID = (int)eGAMEMODE.GM_COMMPNL;	// ユニークID
 	}
 
 	//------------------------------------------------------------//
