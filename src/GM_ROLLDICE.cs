@@ -10,7 +10,7 @@ public class GM_ROLLDICE : GameMode
 {
 	int MaxDice = 2;
 	Vector3[] v = new Vector3[3];
-	Rect[] r = new Rect[3];
+	Rect[] hitRect = new Rect[3];
 	float COF = 0.75f;
 	int Result = -1;
 	int[] CheatDice = new int[3];
@@ -47,7 +47,7 @@ public class GM_ROLLDICE : GameMode
 		{
 			if (i != n)
 			{
-				Rect r2 = new Rect(r[i].xMin + getSpr("Dice" + (i + 1)).Info.X, r[i].yMin + getSpr("Dice" + (i + 1)).Info.Y, r[i].width, r[i].height);
+				Rect r2 = new Rect(hitRect[i].xMin + getSpr("Dice" + (i + 1)).Info.X, hitRect[i].yMin + getSpr("Dice" + (i + 1)).Info.Y, hitRect[i].width, hitRect[i].height);
 				if (isOverlapRect(rct, r2))
 				{
 					return i;
@@ -97,7 +97,7 @@ public class GM_ROLLDICE : GameMode
 			{
 				int l = getSpr("Dice" + (i + 1)).Info.X + (int)v[i].x;
 				int t = getSpr("Dice" + (i + 1)).Info.Y + (int)v[i].z;
-				// The hit box is the 40x40 square inset 20 from the sprite origin, matching r.
+				// The hit box is the 40x40 square inset 20 from the sprite origin, matching hitRect.
 				int col = getCollisionOther(i, new Rect(l + 20, t + 20, 40, 40));
 				if (col >= 0)
 				{
@@ -152,7 +152,7 @@ public class GM_ROLLDICE : GameMode
 		for (int i = 0; i < MaxDice; i++)
 		{
 			// The dice are thrown at a random angle from 195 to 239 degrees around Y, with speed
-			// 100 to 149. v, r and CheatDice hold at most three dice.
+			// 100 to 149. v, hitRect and CheatDice hold at most three dice.
 			float a = (float)UnityEngine.Random.Range(195, 240);
 			v[i] = Quaternion.Euler(0, a, 0) * Vector3.right;
 			float s = (float)UnityEngine.Random.Range(100, 150);
@@ -160,7 +160,7 @@ public class GM_ROLLDICE : GameMode
 			v[i] = s * v[i];
 			getSpr("Dice" + (i + 1)).Info.Visible = true;
 			getSpr("Dice" + (i + 1)).setEnabled(true);
-			r[i] = new Rect(20, 20, 40, 40);
+			hitRect[i] = new Rect(20, 20, 40, 40);
 		}
 		gameMgr.PlaySe("se003", false);
 	}
