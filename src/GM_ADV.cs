@@ -426,7 +426,7 @@ public class GM_ADV : GameMode
 		}
 		
 		// fname must start with three digits, or int.Parse throws.
-		int neighbor = int.Parse (fname.Substring (0, 3));
+		int charaNo = int.Parse (fname.Substring (0, 3));
 		gameMgr.ReloadTexture (tex, fname);
 		sp.Texture = (Texture2D)gameMgr.SM.texCtrl.texlist [ tex ];
 		sp.Info.UW = sp.Texture.width;
