@@ -580,7 +580,7 @@ public class TOHOPOLY  : NetGameManager {
 		string[] scd = ta1.text.Split('\n');
 		foreach( string s in scd ) {
 			string ss=s.Trim();
-			int no = 0 + int.Parse(ss) - 1;
+			int no = int.Parse(ss) - 1;
 			Achieve[no]=true;
 		}	
 	}
