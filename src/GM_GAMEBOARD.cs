@@ -65,7 +65,7 @@ public class GM_GAMEBOARD : GameMode
     private int[] ItemCost = new int[] { 50, 100, 100, 50, 200, 50, 50, 50, 50, 50, 50, 50, 50, 50, 50, 50, 50, 150 };
 
     // チート
-    private int chaetDice = -1;
+    private int cheatDice = -1;
 
     // 地震用地域番号
     private int Earthquake;
@@ -430,39 +430,39 @@ public class GM_GAMEBOARD : GameMode
             // キーボードで数値を入れて、指定の出目を出す
             if (Input.GetKey("2"))
             {
-                chaetDice = 2;
+                cheatDice = 2;
             }
             if (Input.GetKey("3"))
             {
-                chaetDice = 3;
+                cheatDice = 3;
             }
             if (Input.GetKey("4"))
             {
-                chaetDice = 4;
+                cheatDice = 4;
             }
             if (Input.GetKey("5"))
             {
-                chaetDice = 5;
+                cheatDice = 5;
             }
             if (Input.GetKey("6"))
             {
-                chaetDice = 6;
+                cheatDice = 6;
             }
             if (Input.GetKey("7"))
             {
-                chaetDice = 7;
+                cheatDice = 7;
             }
             if (Input.GetKey("8"))
             {
-                chaetDice = 8;
+                cheatDice = 8;
             }
             if (Input.GetKey("9"))
             {
-                chaetDice = 9;
+                cheatDice = 9;
             }
             if (Input.GetKey("0"))
             {
-                chaetDice = 10;
+                cheatDice = 10;
             }
 
             // アイテムを無理やり入手
@@ -628,10 +628,10 @@ public class GM_GAMEBOARD : GameMode
             }
 
             // イカサマボタン
-            if (chaetDice > 0)
+            if (cheatDice > 0)
             {
-                ((GM_ROLLDICE)gameMgr.CurrentMode).setCheat(chaetDice);
-                chaetDice = -1;
+                ((GM_ROLLDICE)gameMgr.CurrentMode).setCheat(cheatDice);
+                cheatDice = -1;
             }
         }
     }
@@ -1253,10 +1253,10 @@ public class GM_GAMEBOARD : GameMode
                     ((GM_ROLLDICE)gameMgr.CurrentMode).setCheat(-1);
                     // For computers the debug forced roll applies only when auto dice is off, and
                     // it overrides the free roll.
-                    if (chaetDice > 0)
+                    if (cheatDice > 0)
                     {
-                        ((GM_ROLLDICE)gameMgr.CurrentMode).setCheat(chaetDice);
-                        chaetDice = -1;
+                        ((GM_ROLLDICE)gameMgr.CurrentMode).setCheat(cheatDice);
+                        cheatDice = -1;
                     }
                 }
                 // 予約してあったら採用して消す
