@@ -38,7 +38,7 @@ public class GM_GAMEBOARD : GameMode
     private const int CHARA_WIDTH = 100;
     private const int CHARA_HEIGHT = 120;
 
-    private eGameStatus stat2;
+    private eGameStatus resultStat;
 
     private int curLand = -1;
 
@@ -974,10 +974,10 @@ public class GM_GAMEBOARD : GameMode
                     endTurn();
                     break;
 
-                // Shows the win label. stat2 tells OnModeReturned to go back to the title when the
+                // Shows the win label. resultStat tells OnModeReturned to go back to the title when the
                 // label closes.
                 case eGameStatus.WinLabel:
-                    stat2 = eGameStatus.GameWin;
+                    resultStat = eGameStatus.GameWin;
                     OverlapMode(eGAMEMODE.GM_LABEL, true);
                     ((GM_LABEL)gameMgr.CurrentMode).setLabel(0);
                     break;
@@ -1281,7 +1281,7 @@ public class GM_GAMEBOARD : GameMode
         }
         else
         {
-            stat2 = eGameStatus.GameLose;
+            resultStat = eGameStatus.GameLose;
             OverlapMode(eGAMEMODE.GM_LABEL, true);
             ((GM_LABEL)gameMgr.CurrentMode).setLabel(1);
         }
@@ -2466,7 +2466,7 @@ public class GM_GAMEBOARD : GameMode
             else
             {
                 // システムの処理
-                stat2 = eGameStatus.GameLose;
+                resultStat = eGameStatus.GameLose;
                 OverlapMode(eGAMEMODE.GM_LABEL, true);
                 ((GM_LABEL)gameMgr.CurrentMode).setLabel(1);
             }
@@ -4533,11 +4533,11 @@ public class GM_GAMEBOARD : GameMode
             #endregion
             #region ラベル表示
             case eGAMEMODE.GM_LABEL:
-                // stat2 separates an end-of-game label from the turn-start label, which just
+                // resultStat separates an end-of-game label from the turn-start label, which just
                 // closes.
-                if ((stat2 == eGameStatus.GameWin) || (stat2 == eGameStatus.GameLose))
+                if ((resultStat == eGameStatus.GameWin) || (resultStat == eGameStatus.GameLose))
                 {
-                    stat2 = eGameStatus.PrepareTurn;
+                    resultStat = eGameStatus.PrepareTurn;
                     gameMgr.StopBgm();
                     ChangeMode(eGAMEMODE.GM_TITLEMENU);
                 }
