@@ -2423,26 +2423,26 @@ public class GM_GAMEBOARD : GameMode
         }
 
         // 脱落判定
-        int aliveComp = 0;
-        int aliveAll = 0;
+        int droppedComp = 0;
+        int droppedAll = 0;
         foreach (PlayerInfo pinfo in GI.entryInfo)
         {
-            // Counts drop-outs, not survivors, despite the names. Three computers out means the
+            // Counts drop-outs, not survivors. Three computers out means the
             // user wins. Three of any players out means the user loses, and this is checked
             // second. Both assume four entries.
             if ((!pinfo.alive) || (!pinfo.GoingToBealive))
             {
                 if (pinfo.User != (int)ePLAYERTYPE.LOCALPLAYER)
                 {
-                    aliveComp++;
+                    droppedComp++;
                 }
             }
             if ((!pinfo.alive) || (!pinfo.GoingToBealive))
             {
-                aliveAll++;
+                droppedAll++;
             }
         }
-        if (aliveComp == 3)
+        if (droppedComp == 3)
         {
             // 主人公勝利
             if (isStory)
@@ -2455,7 +2455,7 @@ public class GM_GAMEBOARD : GameMode
             }
             ret = true;
         }
-        else if (aliveAll == 3)
+        else if (droppedAll == 3)
         {
             // 主人公敗者
             // イベント発生
