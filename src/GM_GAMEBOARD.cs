@@ -43,7 +43,7 @@ public class GM_GAMEBOARD : GameMode
     private int curLand = -1;
 
     private PlayerInfo userPlayer;
-    private int forsell;
+    private int releaseAreaId;
     private int ReleaseMode;
 
     // 押し出し番号
@@ -719,7 +719,7 @@ public class GM_GAMEBOARD : GameMode
                 {
                     tohopoly.gi.stat = eGameStatus.AskRelease;
                     alwaysPopup = true;
-                    forsell = resId;
+                    releaseAreaId = resId;
 
                     OverlapMode(eGAMEMODE.GM_YSENODLG, true);
                     ((GM_YSENODLG)gameMgr.CurrentMode).setText("この土地を開放しますか？");
@@ -4963,7 +4963,7 @@ public class GM_GAMEBOARD : GameMode
                     case eGameStatus.AskRelease:
                         if (gameMgr.returnValue.Value == 0)
                         {
-                            AreaInfo ainfo = (AreaInfo)GI.areaInfo[forsell];
+                            AreaInfo ainfo = (AreaInfo)GI.areaInfo[releaseAreaId];
                             ainfo.Owner = 0;
 
                             if (isStory)
