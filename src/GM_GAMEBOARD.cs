@@ -5431,11 +5431,11 @@ public class GM_GAMEBOARD : GameMode
 
         // The offer is 0.8 of the wanted land's value to this computer, or 1.2 if it completes a
         // region.
-        float wait = 0.8f;
+        float weight = 0.8f;
         // 地域のラインが揃ってたらアップ
         if (isComplete(cid, trdA1))
         {
-            wait = 1.2f;
+            weight = 1.2f;
         }
 
         // 手持ちのパワーからその分を拠出する
@@ -5447,7 +5447,7 @@ public class GM_GAMEBOARD : GameMode
         trdMP2 *= 10;
 
         // 取引成立させたい価値を渡す相手の準備
-        trdA2 = SearchPrice(cid, (int)(sum * wait) - (trdMP2 / 10));
+        trdA2 = SearchPrice(cid, (int)(sum * weight) - (trdMP2 / 10));
 
         // 取引成立させたい価値が取得できてるか。
         return trdA2.Count > 0;
