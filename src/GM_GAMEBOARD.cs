@@ -4156,9 +4156,9 @@ public class GM_GAMEBOARD : GameMode
             info.MPower -= (short)val;
             info.item[buys] = (int)random;
 
-            int rand = (int)tohopoly.gi.itemCost[random];
-            rand += ItemCost[random];
-            tohopoly.gi.itemCost[random] = rand;
+            int price = (int)tohopoly.gi.itemCost[random];
+            price += ItemCost[random];
+            tohopoly.gi.itemCost[random] = price;
         }
         else 
         {
@@ -5149,9 +5149,9 @@ public class GM_GAMEBOARD : GameMode
                         }
                     }
 
-                    int just = (int)tohopoly.gi.itemCost[n];
-                    just += ItemCost[n];
-                    tohopoly.gi.itemCost[n] = just;
+                    int price = (int)tohopoly.gi.itemCost[n];
+                    price += ItemCost[n];
+                    tohopoly.gi.itemCost[n] = price;
                 }
                 // Returning from the shop continues movement if steps remain, otherwise the turn
                 // ends.
