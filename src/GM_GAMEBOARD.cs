@@ -1545,7 +1545,7 @@ public class GM_GAMEBOARD : GameMode
             return;
         }
 
-        int whoisCharaAroundch = -1;
+        int occupant = -1;
         for (int i = 0; i < GI.entryInfo.Count; i++)
         {
             PlayerInfo info2 = (PlayerInfo)GI.entryInfo[i];
@@ -1561,17 +1561,17 @@ public class GM_GAMEBOARD : GameMode
             // 同じマスにいるキャラか
             if ((info2.X == info.X) && (info2.Y == info.Y))
             {
-                whoisCharaAroundch = i;
+                occupant = i;
                 break;
             }
         }
 
         // 反射はここで判定しておかないと、そのまま踏んだとき
         // アクションが発生してしまう。
-        if (whoisCharaAroundch != -1)
+        if (occupant != -1)
         {
-            PlayerInfo box = (PlayerInfo)GI.entryInfo[whoisCharaAroundch];
-            if (box.Reflect)
+            PlayerInfo occupantInfo = (PlayerInfo)GI.entryInfo[occupant];
+            if (occupantInfo.Reflect)
             {
                 return;
             }
