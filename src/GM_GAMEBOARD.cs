@@ -1918,13 +1918,13 @@ public class GM_GAMEBOARD : GameMode
                 else
                 {
                     // お守り所持のチェック
-                    int neo = isHavingItem(ply, 2);
+                    int charmSlot = isHavingItem(ply, 2);
                     // Item 2 cancels the toll on a foreign cell and is used up.
-                    if (neo >= 0)
+                    if (charmSlot >= 0)
                     {
                         Debug.Log("お守り発動");
                         drawEffect(info.X, info.Y, 0);
-                        DeleteItem(info, neo);
+                        DeleteItem(info, charmSlot);
 
                         endTurn();
                     }
@@ -2487,12 +2487,12 @@ public class GM_GAMEBOARD : GameMode
         AreaInfo areaInfo = getAreaInfo(info.X, info.Y);
 
         // お守りを持っていた時
-        int neo = isHavingItem(ply, 4);
+        int charmSlot = isHavingItem(ply, 4);
         // Item 4 protects against one placed trap, and using it clears both the trap and the item.
-        if ((areaInfo.item > 0) && (neo >= 0))
+        if ((areaInfo.item > 0) && (charmSlot >= 0))
         {
             drawEffect(info.X, info.Y, 0);
-            DeleteItem(info, neo);
+            DeleteItem(info, charmSlot);
             areaInfo.item = 0;
             DeleteDynamicSprite(info.X, info.Y);
         }
