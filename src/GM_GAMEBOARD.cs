@@ -2584,14 +2584,14 @@ public class GM_GAMEBOARD : GameMode
             else if (ainfo.Dir == (int)eDir.DIR_DOWN) y--;
             else break;
         }
-        int noOwnerRateInt = -1;
+        int roll = -1;
         if (noOwner.Count > 0)
         {
             int rs = UnityEngine.Random.Range(0, noOwner.Count);
             Debug.Log("r=" + rs);
-            noOwnerRateInt = int.Parse(noOwner[rs].ToString());
+            roll = int.Parse(noOwner[rs].ToString());
         }
-        return noOwnerRateInt;
+        return roll;
     }
 
     /// <summary>
