@@ -3302,7 +3302,7 @@ public class GM_GAMEBOARD : GameMode
         sp = getSpr("CellOwner" + no.ToString("D3"));
         AreaInfo areainfo = (AreaInfo)GI.areaInfo[no];
         texname = "Owner";
-        bool bMat = false;
+        bool bHidden = false;
         if (areainfo.Owner != 0)
         {
             PlayerInfo pinfo = (PlayerInfo)GI.entryInfo[tohopoly.getEntryIDFromCharaID(areainfo.Owner)];
@@ -3310,8 +3310,8 @@ public class GM_GAMEBOARD : GameMode
             texname = "CharaTip" + ownNo.ToString("D3");
             // Land of an invisible owner shows the blank flag, and its value text is Income × 5
             // instead of the real value.
-            bMat = areainfo.invisible && !userPlayer.InvisiArea;
-            if (bMat)
+            bHidden = areainfo.invisible && !userPlayer.InvisiArea;
+            if (bHidden)
             {
                 texname = "Owner";
             }
@@ -3333,7 +3333,7 @@ public class GM_GAMEBOARD : GameMode
 
         sp = getSpr("CellValue" + no.ToString("D3"));
         sp.Info.Text = Centering(getLandValueText(no), 8);
-        if (bMat)
+        if (bHidden)
         {
             sp.Info.Text = Centering((areainfo.Income * 5).ToString(), 8);
         }
@@ -3349,7 +3349,7 @@ public class GM_GAMEBOARD : GameMode
                 {
                     sp = getSpr("CellValue" + ainfo.ID.ToString("D3"));
                     sp.Info.Text = Centering(getLandValueText(ainfo.ID), 8);
-                    if (bMat)
+                    if (bHidden)
                     {
                         sp.Info.Text = Centering((ainfo.Income * 5).ToString(), 8);
                     }
