@@ -1708,7 +1708,7 @@ public class GM_GAMEBOARD : GameMode
     /// </summary>
     /// <param name="ply"></param>
     /// <returns></returns>
-    int PurchaceCost(int ply)
+    int PurchaseCost(int ply)
     {
         int cost = 0;
 
@@ -5602,7 +5602,7 @@ public class GM_GAMEBOARD : GameMode
     /// </summary>
     /// <param name="cid"></param>
     /// <returns></returns>
-    Hashtable evalNecessarity(int cid)
+    Hashtable evalNecessity(int cid)
     {
         Hashtable cands = new Hashtable();
 
