@@ -5523,8 +5523,8 @@ public class GM_GAMEBOARD : GameMode
             // A home cell is never offered.
             if ((info.Owner == cid) && (info.ID != mine.IncomePoint))
             {
-                int call = evalAssetValue(cid, info.ID);
-                if ((smaller < call) && (call < bigger))
+                int assetValue = evalAssetValue(cid, info.ID);
+                if ((smaller < assetValue) && (assetValue < bigger))
                 {
                     prcs.Add((int)info.ID);
                     Debug.Log("提供リスト " + info.Name);
@@ -5611,17 +5611,17 @@ public class GM_GAMEBOARD : GameMode
         {
             if (ainfo.Owner != 0 && ainfo.Owner != cid)
             {
-                int attest = evalAssetValue(cid, ainfo.ID);
-                if (cands.ContainsKey(attest))
+                int assetValue = evalAssetValue(cid, ainfo.ID);
+                if (cands.ContainsKey(assetValue))
                 {
-                    Debug.Log("既存追加 キー " + attest + " = " + ainfo.ID);
-                    ((ArrayList)cands[attest]).Add(ainfo.ID);
+                    Debug.Log("既存追加 キー " + assetValue + " = " + ainfo.ID);
+                    ((ArrayList)cands[assetValue]).Add(ainfo.ID);
                 }
                 else
                 {
-                    Debug.Log("新規追加 キー " + attest + " = " + ainfo.ID);
-                    cands[attest] = new ArrayList();
-                    ((ArrayList)cands[attest]).Add(ainfo.ID);
+                    Debug.Log("新規追加 キー " + assetValue + " = " + ainfo.ID);
+                    cands[assetValue] = new ArrayList();
+                    ((ArrayList)cands[assetValue]).Add(ainfo.ID);
                 }
             }
         }
