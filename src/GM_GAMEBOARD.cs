@@ -90,8 +90,6 @@ public class GM_GAMEBOARD : GameMode
     private eGameStatus waitStat;
     private float waitTime;
 
-    private static Dictionary<string, int> an;
-
     // 各キャラクタの地域占有度
     private float[,] StreetOcpy = new float[4, 13];
 
