@@ -2687,7 +2687,7 @@ public class GM_GAMEBOARD : GameMode
 
         // テクスチャを再度読み込む
         string texname = "Effect" + no.ToString("D2");
-        UnityEngine.Debug.Log(texname);
+        Debug.Log(texname);
         // All effects share one sprite whose texture is reloaded from "EffectNN". Only one effect
         // can show at a time.
         gameMgr.ReloadTexture("Effect01", texname);
@@ -3325,7 +3325,7 @@ public class GM_GAMEBOARD : GameMode
         sp.Texture = (Texture2D)gameMgr.SM.texCtrl.texlist[texname];
         if (sp.Texture == null)
         {
-            UnityEngine.Debug.Log(sp.Info.Name + " Texture is null (@updateCell)");
+            Debug.Log(sp.Info.Name + " Texture is null (@updateCell)");
             gameMgr.ReloadTexture(sp.Info.getName(), texname);
         }
 
@@ -3507,7 +3507,7 @@ public class GM_GAMEBOARD : GameMode
         gameMgr.scrCtrl.setValue("trig", trig.ToString());
         // 0～99の乱数
         gameMgr.scrCtrl.setValue("Rand100", UnityEngine.Random.Range(0, 100).ToString());
-        UnityEngine.Debug.Log("Chara " + info.ID + " Area " + areainfo.ID + " Turn " + nTurn + " plturn " + tn + " trig " + trig);
+        Debug.Log("Chara " + info.ID + " Area " + areainfo.ID + " Turn " + nTurn + " plturn " + tn + " trig " + trig);
 
         // キャラの位置をスクリプト変数に割り当てる
         for (int ply = 0; ply < GI.entryInfo.Count; ply++)
@@ -4079,7 +4079,7 @@ public class GM_GAMEBOARD : GameMode
                 }
                 else
                 {
-                    UnityEngine.Debug.Log("al count error i=" + i);
+                    Debug.Log("al count error i=" + i);
                 }
                 int bl = 0;
                 if ((i - 4) < b.Count)
@@ -4088,7 +4088,7 @@ public class GM_GAMEBOARD : GameMode
                 }
                 else
                 {
-                    UnityEngine.Debug.Log("bl count error i=" + i);
+                    Debug.Log("bl count error i=" + i);
                 }
                 if ((al == 1) && (bl == 1))
                 {
