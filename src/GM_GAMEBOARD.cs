@@ -3064,7 +3064,7 @@ public class GM_GAMEBOARD : GameMode
             info.Z = 8000 + x + (y * 16);
             // Z is changed after the sprite was made from info. These values take effect only if
             // the sprite still refers to info.
-            info.Z = (int)(info.Z + (ZOrder * 10000));
+            info.Z = info.Z + (ZOrder * 10000);
             gameMgr.createNewSprite(eGAMEMODE.GM_GAMEBOARD, sp);
             sp.Info.Affiliation = UID;
             getSpr("Map").ChildList.Add(sp);
@@ -3278,7 +3278,7 @@ public class GM_GAMEBOARD : GameMode
             {
                 // 休み中は揺らさない
                 spr.Info.X = CELL_LEFT + info.X * CELL_H_MGN - info.Y * CELL_LEFTBACK + (CELL_WIDTH / 2) - (CHARA_WIDTH / 2);
-                spr.Info.Y = CELL_TOP + info.Y * CELL_V_MGN + (CELL_HEIGHT / 4) + ((short)(16)) - 40;
+                spr.Info.Y = CELL_TOP + info.Y * CELL_V_MGN + (CELL_HEIGHT / 4) + 16 - 40;
             }
         }
         else
@@ -4140,7 +4140,7 @@ public class GM_GAMEBOARD : GameMode
         pid++;
         Sprite charaSpr = getSpr("Chara" + pid);
         int x = CELL_LEFT + info.X * CELL_H_MGN - info.Y * CELL_LEFTBACK + (CELL_WIDTH / 2) - (CHARA_WIDTH / 2);
-        int y = CELL_TOP + info.Y * CELL_V_MGN + (CELL_HEIGHT / 4) + ((short)(0)) - 40;
+        int y = CELL_TOP + info.Y * CELL_V_MGN + (CELL_HEIGHT / 4) - 40;
         // Buys only when the last free slot is found and the power covers the current price. Each
         // purchase raises that item's price by its base price, so 50 becomes 100.
         if ((info.MPower >= (int)tohopoly.gi.itemCost[random]) && (buys != -1))
@@ -4152,7 +4152,7 @@ public class GM_GAMEBOARD : GameMode
             
             int val = int.Parse(((int)tohopoly.gi.itemCost[random]).ToString());
             info.MPower -= (short)val;
-            info.item[buys] = (int)random;
+            info.item[buys] = random;
 
             int price = (int)tohopoly.gi.itemCost[random];
             price += ItemCost[random];
@@ -4554,7 +4554,7 @@ public class GM_GAMEBOARD : GameMode
                     case 0:
                         //御籤開始時にプレイヤー値を変えると、不正な値になるので、
                         // ここで加工を行う
-                        short giveOmikuji = (short)0;
+                        short giveOmikuji = 0;
                         drawEffect(info.X, info.Y, 0);
                         int sai = (int)tohopoly.gi.mikujiCost[gameMgr.returnValue.Value];
                         sai++;
