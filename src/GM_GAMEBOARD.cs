@@ -1374,7 +1374,7 @@ public class GM_GAMEBOARD : GameMode
             if (info2.Income == -1 && !stp)
             {
                 Debug.Log("progress内での香霖堂 step = " + info.step);
-                if (info.User == 0)
+                if (info.User == (int)ePLAYERTYPE.LOCALPLAYER)
                 {
                     tohopoly.gi.stat = eGameStatus.ItemShop;
                     OverlapMode(eGAMEMODE.GM_KORIN, true);
