@@ -166,8 +166,8 @@ public class GM_GAMEBOARD : GameMode
                     bool bFindOwner = false;
                     int nowCell = tohopoly.Cell[j];
                     AreaInfo areainfo = (AreaInfo)GI.areaInfo[nowCell];
-                    areainfo.mapx = j % 16;
-                    areainfo.mapy = j / 16;
+                    areainfo.mapx = j % (int)eDefaultInfo.MapWidth;
+                    areainfo.mapy = j / (int)eDefaultInfo.MapWidth;
 
                     for (int i = 0; i < GI.entryInfo.Count; i++)
                     {
@@ -202,8 +202,8 @@ public class GM_GAMEBOARD : GameMode
                                 // 本拠地
                                 info.IncomePoint = areainfo.ID;
                                 // 位置を決める
-                                info.X = (short)(j % 16);
-                                info.Y = (short)(j / 16);
+                                info.X = (short)(j % (int)eDefaultInfo.MapWidth);
+                                info.Y = (short)(j / (int)eDefaultInfo.MapWidth);
                                 info.StartX = info.X;
                                 info.StartY = info.Y;
                                 // 持ち主をマークする
@@ -1813,7 +1813,7 @@ public class GM_GAMEBOARD : GameMode
     void askingPurchase(int ply)
     {
         // Row-major index of the current cell, the same layout as Cell.
-        int nowCell = (((PlayerInfo)GI.entryInfo[ply]).X + ((PlayerInfo)GI.entryInfo[ply]).Y * 16);
+        int nowCell = (((PlayerInfo)GI.entryInfo[ply]).X + ((PlayerInfo)GI.entryInfo[ply]).Y * (int)eDefaultInfo.MapWidth);
         AreaInfo areainfo = getAreaInfo(((PlayerInfo)GI.entryInfo[ply]).X, ((PlayerInfo)GI.entryInfo[ply]).Y);
         PlayerInfo info = (PlayerInfo)GI.entryInfo[ply];
         Debug.Log("askingPurchase " + areainfo.Name + " " + areainfo.Owner + " user:" + info.User);
@@ -2121,7 +2121,7 @@ public class GM_GAMEBOARD : GameMode
     {
         // Row-major cell index, 16 columns. Off-map or empty cells return null, and most callers
         // dereference the result without a check.
-        int c = x + y * 16;
+        int c = x + y * (int)eDefaultInfo.MapWidth;
         if ((0 > tohopoly.Cell[c]) || (tohopoly.Cell[c] >= GI.areaInfo.Count))
         {
             Debug.Log("getAreaInfo error x=" + x + " y=" + y);
@@ -2602,8 +2602,8 @@ public class GM_GAMEBOARD : GameMode
             if (tohopoly.Cell[i] >= 0)
             {
                 int no = tohopoly.Cell[i];
-                int ix = i % 16;
-                int iy = i / 16;
+                int ix = i % (int)eDefaultInfo.MapWidth;
+                int iy = i / (int)eDefaultInfo.MapWidth;
                 Debug.Log("ix : " + ix + " iy : " + iy);
 
                 CreateMapCell(no, ix, iy);
@@ -2703,9 +2703,9 @@ public class GM_GAMEBOARD : GameMode
     /// </summary>
     void drawAllMapCell()
     {
-        for (int i = 0; i < 16; i++)
+        for (int i = 0; i < (int)eDefaultInfo.MapWidth; i++)
         {
-            for (int j = 0; j < 9; j++)
+            for (int j = 0; j < (int)eDefaultInfo.MapHeight; j++)
             {
                 drawMapCell(i, j);
             }
@@ -2719,7 +2719,7 @@ public class GM_GAMEBOARD : GameMode
     /// <param name="y"></param>
     void drawMapCell(int x, int y)
     {
-        int no = tohopoly.Cell[x + y * 16];
+        int no = tohopoly.Cell[x + y * (int)eDefaultInfo.MapWidth];
         if (no != -1)
         {
             drawMapCell(no);
@@ -3056,12 +3056,12 @@ public class GM_GAMEBOARD : GameMode
             info.Cell = n;
             info.X = CELL_LEFT + x * CELL_H_MGN - y * CELL_LEFTBACK + (CELL_WIDTH / 2) - ((LAND_H / 2));
             info.Y = CELL_TOP + y * CELL_V_MGN + LAND_H - 16;
-            info.Z = 8000 + x + y * 16;
+            info.Z = 8000 + x + y * (int)eDefaultInfo.MapWidth;
             info.Visible = true;
             info.Enabled = true;
 
             Sprite sp = gameMgr.preCreateSprite(info);
-            info.Z = 8000 + x + (y * 16);
+            info.Z = 8000 + x + (y * (int)eDefaultInfo.MapWidth);
             // Z is changed after the sprite was made from info. These values take effect only if
             // the sprite still refers to info.
             info.Z = info.Z + (ZOrder * 10000);
@@ -3798,10 +3798,10 @@ public class GM_GAMEBOARD : GameMode
 
         // Breadth-first distance map over the 16×9 grid. Start = step, each move subtracts 1, and
         // cells reached with exactly 0 are candidate destinations.
-        int[,] map = new int[16, 9];
-        for (int i = 0; i < 16; i++)
+        int[,] map = new int[(int)eDefaultInfo.MapWidth, (int)eDefaultInfo.MapHeight];
+        for (int i = 0; i < (int)eDefaultInfo.MapWidth; i++)
         {
-            for (int j = 0; j < 9; j++)
+            for (int j = 0; j < (int)eDefaultInfo.MapHeight; j++)
             {
                 map[i, j] = -1;
             }
@@ -3817,9 +3817,9 @@ public class GM_GAMEBOARD : GameMode
         for (int i = 0; i < step; i++)
         {
             // マスから調べる
-            for (int j = 0; j < 9; j++)
+            for (int j = 0; j < (int)eDefaultInfo.MapHeight; j++)
             {
-                for (int k = 0; k < 16; k++)
+                for (int k = 0; k < (int)eDefaultInfo.MapWidth; k++)
                 {
                     if (map[k, j] > 0)
                     {
@@ -3862,10 +3862,10 @@ public class GM_GAMEBOARD : GameMode
 
         // デバッグ表示
         string maps = String.Empty;
-        for (int j = 0; j < 9; j++)
+        for (int j = 0; j < (int)eDefaultInfo.MapHeight; j++)
         {
             maps = String.Empty;
-            for (int k = 0; k < 16; k++)
+            for (int k = 0; k < (int)eDefaultInfo.MapWidth; k++)
             {
                 maps += map[k, j] + " ";
             }
@@ -3878,9 +3878,9 @@ public class GM_GAMEBOARD : GameMode
         int targety = -1;
 
         // 購入と思考する
-        for (int i = 0; i < 16; i++)
+        for (int i = 0; i < (int)eDefaultInfo.MapWidth; i++)
         {
-            for (int j = 0; j < 9; j++)
+            for (int j = 0; j < (int)eDefaultInfo.MapHeight; j++)
             {
                 if (map[i, j] == 0)
                 {
