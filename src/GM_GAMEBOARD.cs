@@ -323,7 +323,7 @@ public class GM_GAMEBOARD : GameMode
         }
 
         // アイテムにマウスを乗せた時のイベント設定
-        for (int i = 1; i <= 4; i++)
+        for (int i = 1; i <= (int)eGB_Const.MAX_ITEM; i++)
         {
             getSpr("Item" + i).OnMouseHover = ItemOnMouseHover;
             getSpr("Item" + i).OnMouseOut = ItemOnMouseOut;
@@ -3412,7 +3412,7 @@ public class GM_GAMEBOARD : GameMode
         }
         if (upinfo != null)
         {
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < (int)eGB_Const.MAX_ITEM; i++)
             {
                 if (upinfo.item[i] > 0)
                 {
@@ -3954,7 +3954,7 @@ public class GM_GAMEBOARD : GameMode
         PlayerInfo info = (PlayerInfo)GI.entryInfo[ply];
 
         // Returns the last slot holding item `no`, or -1.
-        for (int i = 0; i < 4; i++)
+        for (int i = 0; i < (int)eGB_Const.MAX_ITEM; i++)
         {
             // アイテム有りの時
             if (info.item[i] == no)
@@ -4039,7 +4039,7 @@ public class GM_GAMEBOARD : GameMode
             a.Add(0);
             b.Add(0);
         }
-        for (int i = 0; i < 4; i++)
+        for (int i = 0; i < (int)eGB_Const.MAX_ITEM; i++)
         {
             if ((6 <= info.item[i]) && (info.item[i] <= 16))
             {
@@ -4124,7 +4124,7 @@ public class GM_GAMEBOARD : GameMode
         random = UnityEngine.Random.Range(1, 17);
         if ((info.DiceNum > 2) && (random == 6)) random = 7;
         if ((info.DiceNum == 1) && (11 <= random) && (random <= 16)) random = UnityEngine.Random.Range(6, 11);
-        for (int i = 0; i < 4; i++)
+        for (int i = 0; i < (int)eGB_Const.MAX_ITEM; i++)
         {
             if (info.item[i] == 0)
             {
@@ -5137,7 +5137,7 @@ public class GM_GAMEBOARD : GameMode
                     userPlayer.MPower -= (short)(int.Parse(aln[n].ToString()));
 
                     // 買ったアイテムを空いている場所へ置く
-                    for (int i = 0; i < 4; i++)
+                    for (int i = 0; i < (int)eGB_Const.MAX_ITEM; i++)
                     {
                         if (userPlayer.item[i] == 0)
                         {
