@@ -130,14 +130,14 @@ public class GM_GAMEBOARD : GameMode
             
             // 御籤金額を初期化
             tohopoly.gi.mikujiCost = new ArrayList();
-            for (int i = 0; i < 12; i++)
+            for (int i = 0; i < (int)eGB_Const.MAX_MIKUJI; i++)
             {
                 GI.mikujiCost.Add(0);
             }
 
             // アイテムの値段を入れるリストを作成
             tohopoly.gi.itemCost = new ArrayList();
-            for (int i = 0; i < 18; i++)
+            for (int i = 0; i < (int)eGB_Const.MAX_ITEMTYPE; i++)
             {
                 GI.itemCost.Add(ItemCost[i]);
             }
