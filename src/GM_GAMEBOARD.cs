@@ -2338,7 +2338,7 @@ public class GM_GAMEBOARD : GameMode
     /// </summary>
     /// <param name="aid"></param>
     /// <returns></returns>
-    bool isMonopolied(int aid)
+    bool isMonopolized(int aid)
     {
         bool ret = false;
         AreaInfo areainfo = (AreaInfo)GI.areaInfo[aid];
@@ -3337,7 +3337,7 @@ public class GM_GAMEBOARD : GameMode
         }
 
         // 独占リゾートが発生したケース
-        if (isMonopolied(no))
+        if (isMonopolized(no))
         {
             // A monopoly changes the value of every land of that type, so all of their labels are
             // redrawn.
