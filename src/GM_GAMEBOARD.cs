@@ -4150,7 +4150,7 @@ public class GM_GAMEBOARD : GameMode
             string msg = string.Format(tohopoly.TmplSrf[info.ID - 1].ITEMBUY, tohopoly.langMsg[random + 13].Japanese);
             ((GM_SRF)gameMgr.CurrentMode).setSrf(charaSpr.Info.rx + x, charaSpr.Info.ry + y, msg); 
             
-            int val = int.Parse(((int)tohopoly.gi.itemCost[random]).ToString());
+            int val = (int)tohopoly.gi.itemCost[random];
             info.MPower -= (short)val;
             info.item[buys] = random;
 
