@@ -38,12 +38,12 @@ public class GM_GAMEBOARD : GameMode
     private const int CHARA_WIDTH = 100;
     private const int CHARA_HEIGHT = 120;
 
-    private eGameStatus stat2;
+    private eGameStatus resultStat;
 
     private int curLand = -1;
 
     private PlayerInfo userPlayer;
-    private int forsell;
+    private int releaseAreaId;
     private int ReleaseMode;
 
     // 押し出し番号
@@ -65,7 +65,7 @@ public class GM_GAMEBOARD : GameMode
     private int[] ItemCost = new int[] { 50, 100, 100, 50, 200, 50, 50, 50, 50, 50, 50, 50, 50, 50, 50, 50, 50, 150 };
 
     // チート
-    private int chaetDice = -1;
+    private int cheatDice = -1;
 
     // 地震用地域番号
     private int Earthquake;
@@ -89,8 +89,6 @@ public class GM_GAMEBOARD : GameMode
     // 待ち後に切り替えるステータスと時刻
     private eGameStatus waitStat;
     private float waitTime;
-
-    private static Dictionary<string, int> an;
 
     // 各キャラクタの地域占有度
     private float[,] StreetOcpy = new float[4, 13];
@@ -132,14 +130,14 @@ public class GM_GAMEBOARD : GameMode
             
             // 御籤金額を初期化
             tohopoly.gi.mikujiCost = new ArrayList();
-            for (int i = 0; i < 12; i++)
+            for (int i = 0; i < (int)eGB_Const.MAX_MIKUJI; i++)
             {
                 GI.mikujiCost.Add(0);
             }
 
             // アイテムの値段を入れるリストを作成
             tohopoly.gi.itemCost = new ArrayList();
-            for (int i = 0; i < 18; i++)
+            for (int i = 0; i < (int)eGB_Const.MAX_ITEMTYPE; i++)
             {
                 GI.itemCost.Add(ItemCost[i]);
             }
@@ -168,8 +166,8 @@ public class GM_GAMEBOARD : GameMode
                     bool bFindOwner = false;
                     int nowCell = tohopoly.Cell[j];
                     AreaInfo areainfo = (AreaInfo)GI.areaInfo[nowCell];
-                    areainfo.mapx = j % 16;
-                    areainfo.mapy = j / 16;
+                    areainfo.mapx = j % (int)eDefaultInfo.MapWidth;
+                    areainfo.mapy = j / (int)eDefaultInfo.MapWidth;
 
                     for (int i = 0; i < GI.entryInfo.Count; i++)
                     {
@@ -204,8 +202,8 @@ public class GM_GAMEBOARD : GameMode
                                 // 本拠地
                                 info.IncomePoint = areainfo.ID;
                                 // 位置を決める
-                                info.X = (short)(j % 16);
-                                info.Y = (short)(j / 16);
+                                info.X = (short)(j % (int)eDefaultInfo.MapWidth);
+                                info.Y = (short)(j / (int)eDefaultInfo.MapWidth);
                                 info.StartX = info.X;
                                 info.StartY = info.Y;
                                 // 持ち主をマークする
@@ -325,7 +323,7 @@ public class GM_GAMEBOARD : GameMode
         }
 
         // アイテムにマウスを乗せた時のイベント設定
-        for (int i = 1; i <= 4; i++)
+        for (int i = 1; i <= (int)eGB_Const.MAX_ITEM; i++)
         {
             getSpr("Item" + i).OnMouseHover = ItemOnMouseHover;
             getSpr("Item" + i).OnMouseOut = ItemOnMouseOut;
@@ -430,39 +428,39 @@ public class GM_GAMEBOARD : GameMode
             // キーボードで数値を入れて、指定の出目を出す
             if (Input.GetKey("2"))
             {
-                chaetDice = 2;
+                cheatDice = 2;
             }
             if (Input.GetKey("3"))
             {
-                chaetDice = 3;
+                cheatDice = 3;
             }
             if (Input.GetKey("4"))
             {
-                chaetDice = 4;
+                cheatDice = 4;
             }
             if (Input.GetKey("5"))
             {
-                chaetDice = 5;
+                cheatDice = 5;
             }
             if (Input.GetKey("6"))
             {
-                chaetDice = 6;
+                cheatDice = 6;
             }
             if (Input.GetKey("7"))
             {
-                chaetDice = 7;
+                cheatDice = 7;
             }
             if (Input.GetKey("8"))
             {
-                chaetDice = 8;
+                cheatDice = 8;
             }
             if (Input.GetKey("9"))
             {
-                chaetDice = 9;
+                cheatDice = 9;
             }
             if (Input.GetKey("0"))
             {
-                chaetDice = 10;
+                cheatDice = 10;
             }
 
             // アイテムを無理やり入手
@@ -628,10 +626,10 @@ public class GM_GAMEBOARD : GameMode
             }
 
             // イカサマボタン
-            if (chaetDice > 0)
+            if (cheatDice > 0)
             {
-                ((GM_ROLLDICE)gameMgr.CurrentMode).setCheat(chaetDice);
-                chaetDice = -1;
+                ((GM_ROLLDICE)gameMgr.CurrentMode).setCheat(cheatDice);
+                cheatDice = -1;
             }
         }
     }
@@ -719,7 +717,7 @@ public class GM_GAMEBOARD : GameMode
                 {
                     tohopoly.gi.stat = eGameStatus.AskRelease;
                     alwaysPopup = true;
-                    forsell = resId;
+                    releaseAreaId = resId;
 
                     OverlapMode(eGAMEMODE.GM_YSENODLG, true);
                     ((GM_YSENODLG)gameMgr.CurrentMode).setText("この土地を開放しますか？");
@@ -974,10 +972,10 @@ public class GM_GAMEBOARD : GameMode
                     endTurn();
                     break;
 
-                // Shows the win label. stat2 tells OnModeReturned to go back to the title when the
+                // Shows the win label. resultStat tells OnModeReturned to go back to the title when the
                 // label closes.
                 case eGameStatus.WinLabel:
-                    stat2 = eGameStatus.GameWin;
+                    resultStat = eGameStatus.GameWin;
                     OverlapMode(eGAMEMODE.GM_LABEL, true);
                     ((GM_LABEL)gameMgr.CurrentMode).setLabel(0);
                     break;
@@ -1253,10 +1251,10 @@ public class GM_GAMEBOARD : GameMode
                     ((GM_ROLLDICE)gameMgr.CurrentMode).setCheat(-1);
                     // For computers the debug forced roll applies only when auto dice is off, and
                     // it overrides the free roll.
-                    if (chaetDice > 0)
+                    if (cheatDice > 0)
                     {
-                        ((GM_ROLLDICE)gameMgr.CurrentMode).setCheat(chaetDice);
-                        chaetDice = -1;
+                        ((GM_ROLLDICE)gameMgr.CurrentMode).setCheat(cheatDice);
+                        cheatDice = -1;
                     }
                 }
                 // 予約してあったら採用して消す
@@ -1281,7 +1279,7 @@ public class GM_GAMEBOARD : GameMode
         }
         else
         {
-            stat2 = eGameStatus.GameLose;
+            resultStat = eGameStatus.GameLose;
             OverlapMode(eGAMEMODE.GM_LABEL, true);
             ((GM_LABEL)gameMgr.CurrentMode).setLabel(1);
         }
@@ -1376,7 +1374,7 @@ public class GM_GAMEBOARD : GameMode
             if (info2.Income == -1 && !stp)
             {
                 Debug.Log("progress内での香霖堂 step = " + info.step);
-                if (info.User == 0)
+                if (info.User == (int)ePLAYERTYPE.LOCALPLAYER)
                 {
                     tohopoly.gi.stat = eGameStatus.ItemShop;
                     OverlapMode(eGAMEMODE.GM_KORIN, true);
@@ -1545,7 +1543,7 @@ public class GM_GAMEBOARD : GameMode
             return;
         }
 
-        int whoisCharaAroundch = -1;
+        int occupant = -1;
         for (int i = 0; i < GI.entryInfo.Count; i++)
         {
             PlayerInfo info2 = (PlayerInfo)GI.entryInfo[i];
@@ -1561,17 +1559,17 @@ public class GM_GAMEBOARD : GameMode
             // 同じマスにいるキャラか
             if ((info2.X == info.X) && (info2.Y == info.Y))
             {
-                whoisCharaAroundch = i;
+                occupant = i;
                 break;
             }
         }
 
         // 反射はここで判定しておかないと、そのまま踏んだとき
         // アクションが発生してしまう。
-        if (whoisCharaAroundch != -1)
+        if (occupant != -1)
         {
-            PlayerInfo box = (PlayerInfo)GI.entryInfo[whoisCharaAroundch];
-            if (box.Reflect)
+            PlayerInfo occupantInfo = (PlayerInfo)GI.entryInfo[occupant];
+            if (occupantInfo.Reflect)
             {
                 return;
             }
@@ -1708,7 +1706,7 @@ public class GM_GAMEBOARD : GameMode
     /// </summary>
     /// <param name="ply"></param>
     /// <returns></returns>
-    int PurchaceCost(int ply)
+    int PurchaseCost(int ply)
     {
         int cost = 0;
 
@@ -1815,7 +1813,7 @@ public class GM_GAMEBOARD : GameMode
     void askingPurchase(int ply)
     {
         // Row-major index of the current cell, the same layout as Cell.
-        int nowCell = (((PlayerInfo)GI.entryInfo[ply]).X + ((PlayerInfo)GI.entryInfo[ply]).Y * 16);
+        int nowCell = (((PlayerInfo)GI.entryInfo[ply]).X + ((PlayerInfo)GI.entryInfo[ply]).Y * (int)eDefaultInfo.MapWidth);
         AreaInfo areainfo = getAreaInfo(((PlayerInfo)GI.entryInfo[ply]).X, ((PlayerInfo)GI.entryInfo[ply]).Y);
         PlayerInfo info = (PlayerInfo)GI.entryInfo[ply];
         Debug.Log("askingPurchase " + areainfo.Name + " " + areainfo.Owner + " user:" + info.User);
@@ -1918,13 +1916,13 @@ public class GM_GAMEBOARD : GameMode
                 else
                 {
                     // お守り所持のチェック
-                    int neo = isHavingItem(ply, 2);
+                    int charmSlot = isHavingItem(ply, 2);
                     // Item 2 cancels the toll on a foreign cell and is used up.
-                    if (neo >= 0)
+                    if (charmSlot >= 0)
                     {
                         Debug.Log("お守り発動");
                         drawEffect(info.X, info.Y, 0);
-                        DeleteItem(info, neo);
+                        DeleteItem(info, charmSlot);
 
                         endTurn();
                     }
@@ -2123,7 +2121,7 @@ public class GM_GAMEBOARD : GameMode
     {
         // Row-major cell index, 16 columns. Off-map or empty cells return null, and most callers
         // dereference the result without a check.
-        int c = x + y * 16;
+        int c = x + y * (int)eDefaultInfo.MapWidth;
         if ((0 > tohopoly.Cell[c]) || (tohopoly.Cell[c] >= GI.areaInfo.Count))
         {
             Debug.Log("getAreaInfo error x=" + x + " y=" + y);
@@ -2340,7 +2338,7 @@ public class GM_GAMEBOARD : GameMode
     /// </summary>
     /// <param name="aid"></param>
     /// <returns></returns>
-    bool isMonopolied(int aid)
+    bool isMonopolized(int aid)
     {
         bool ret = false;
         AreaInfo areainfo = (AreaInfo)GI.areaInfo[aid];
@@ -2423,26 +2421,26 @@ public class GM_GAMEBOARD : GameMode
         }
 
         // 脱落判定
-        int aliveComp = 0;
-        int aliveAll = 0;
+        int droppedComp = 0;
+        int droppedAll = 0;
         foreach (PlayerInfo pinfo in GI.entryInfo)
         {
-            // Counts drop-outs, not survivors, despite the names. Three computers out means the
+            // Counts drop-outs, not survivors. Three computers out means the
             // user wins. Three of any players out means the user loses, and this is checked
             // second. Both assume four entries.
             if ((!pinfo.alive) || (!pinfo.GoingToBealive))
             {
                 if (pinfo.User != (int)ePLAYERTYPE.LOCALPLAYER)
                 {
-                    aliveComp++;
+                    droppedComp++;
                 }
             }
             if ((!pinfo.alive) || (!pinfo.GoingToBealive))
             {
-                aliveAll++;
+                droppedAll++;
             }
         }
-        if (aliveComp == 3)
+        if (droppedComp == 3)
         {
             // 主人公勝利
             if (isStory)
@@ -2455,7 +2453,7 @@ public class GM_GAMEBOARD : GameMode
             }
             ret = true;
         }
-        else if (aliveAll == 3)
+        else if (droppedAll == 3)
         {
             // 主人公敗者
             // イベント発生
@@ -2466,7 +2464,7 @@ public class GM_GAMEBOARD : GameMode
             else
             {
                 // システムの処理
-                stat2 = eGameStatus.GameLose;
+                resultStat = eGameStatus.GameLose;
                 OverlapMode(eGAMEMODE.GM_LABEL, true);
                 ((GM_LABEL)gameMgr.CurrentMode).setLabel(1);
             }
@@ -2487,12 +2485,12 @@ public class GM_GAMEBOARD : GameMode
         AreaInfo areaInfo = getAreaInfo(info.X, info.Y);
 
         // お守りを持っていた時
-        int neo = isHavingItem(ply, 4);
+        int charmSlot = isHavingItem(ply, 4);
         // Item 4 protects against one placed trap, and using it clears both the trap and the item.
-        if ((areaInfo.item > 0) && (neo >= 0))
+        if ((areaInfo.item > 0) && (charmSlot >= 0))
         {
             drawEffect(info.X, info.Y, 0);
-            DeleteItem(info, neo);
+            DeleteItem(info, charmSlot);
             areaInfo.item = 0;
             DeleteDynamicSprite(info.X, info.Y);
         }
@@ -2584,14 +2582,14 @@ public class GM_GAMEBOARD : GameMode
             else if (ainfo.Dir == (int)eDir.DIR_DOWN) y--;
             else break;
         }
-        int noOwnerRateInt = -1;
+        int roll = -1;
         if (noOwner.Count > 0)
         {
             int rs = UnityEngine.Random.Range(0, noOwner.Count);
             Debug.Log("r=" + rs);
-            noOwnerRateInt = int.Parse(noOwner[rs].ToString());
+            roll = int.Parse(noOwner[rs].ToString());
         }
-        return noOwnerRateInt;
+        return roll;
     }
 
     /// <summary>
@@ -2604,8 +2602,8 @@ public class GM_GAMEBOARD : GameMode
             if (tohopoly.Cell[i] >= 0)
             {
                 int no = tohopoly.Cell[i];
-                int ix = i % 16;
-                int iy = i / 16;
+                int ix = i % (int)eDefaultInfo.MapWidth;
+                int iy = i / (int)eDefaultInfo.MapWidth;
                 Debug.Log("ix : " + ix + " iy : " + iy);
 
                 CreateMapCell(no, ix, iy);
@@ -2689,7 +2687,7 @@ public class GM_GAMEBOARD : GameMode
 
         // テクスチャを再度読み込む
         string texname = "Effect" + no.ToString("D2");
-        UnityEngine.Debug.Log(texname);
+        Debug.Log(texname);
         // All effects share one sprite whose texture is reloaded from "EffectNN". Only one effect
         // can show at a time.
         gameMgr.ReloadTexture("Effect01", texname);
@@ -2705,9 +2703,9 @@ public class GM_GAMEBOARD : GameMode
     /// </summary>
     void drawAllMapCell()
     {
-        for (int i = 0; i < 16; i++)
+        for (int i = 0; i < (int)eDefaultInfo.MapWidth; i++)
         {
-            for (int j = 0; j < 9; j++)
+            for (int j = 0; j < (int)eDefaultInfo.MapHeight; j++)
             {
                 drawMapCell(i, j);
             }
@@ -2721,7 +2719,7 @@ public class GM_GAMEBOARD : GameMode
     /// <param name="y"></param>
     void drawMapCell(int x, int y)
     {
-        int no = tohopoly.Cell[x + y * 16];
+        int no = tohopoly.Cell[x + y * (int)eDefaultInfo.MapWidth];
         if (no != -1)
         {
             drawMapCell(no);
@@ -3058,15 +3056,15 @@ public class GM_GAMEBOARD : GameMode
             info.Cell = n;
             info.X = CELL_LEFT + x * CELL_H_MGN - y * CELL_LEFTBACK + (CELL_WIDTH / 2) - ((LAND_H / 2));
             info.Y = CELL_TOP + y * CELL_V_MGN + LAND_H - 16;
-            info.Z = 8000 + x + y * 16;
+            info.Z = 8000 + x + y * (int)eDefaultInfo.MapWidth;
             info.Visible = true;
             info.Enabled = true;
 
             Sprite sp = gameMgr.preCreateSprite(info);
-            info.Z = 8000 + x + (y * 16);
+            info.Z = 8000 + x + (y * (int)eDefaultInfo.MapWidth);
             // Z is changed after the sprite was made from info. These values take effect only if
             // the sprite still refers to info.
-            info.Z = (int)(info.Z + (ZOrder * 10000));
+            info.Z = info.Z + (ZOrder * 10000);
             gameMgr.createNewSprite(eGAMEMODE.GM_GAMEBOARD, sp);
             sp.Info.Affiliation = UID;
             getSpr("Map").ChildList.Add(sp);
@@ -3280,7 +3278,7 @@ public class GM_GAMEBOARD : GameMode
             {
                 // 休み中は揺らさない
                 spr.Info.X = CELL_LEFT + info.X * CELL_H_MGN - info.Y * CELL_LEFTBACK + (CELL_WIDTH / 2) - (CHARA_WIDTH / 2);
-                spr.Info.Y = CELL_TOP + info.Y * CELL_V_MGN + (CELL_HEIGHT / 4) + ((short)(16)) - 40;
+                spr.Info.Y = CELL_TOP + info.Y * CELL_V_MGN + (CELL_HEIGHT / 4) + 16 - 40;
             }
         }
         else
@@ -3302,7 +3300,7 @@ public class GM_GAMEBOARD : GameMode
         sp = getSpr("CellOwner" + no.ToString("D3"));
         AreaInfo areainfo = (AreaInfo)GI.areaInfo[no];
         texname = "Owner";
-        bool bMat = false;
+        bool bHidden = false;
         if (areainfo.Owner != 0)
         {
             PlayerInfo pinfo = (PlayerInfo)GI.entryInfo[tohopoly.getEntryIDFromCharaID(areainfo.Owner)];
@@ -3310,8 +3308,8 @@ public class GM_GAMEBOARD : GameMode
             texname = "CharaTip" + ownNo.ToString("D3");
             // Land of an invisible owner shows the blank flag, and its value text is Income × 5
             // instead of the real value.
-            bMat = areainfo.invisible && !userPlayer.InvisiArea;
-            if (bMat)
+            bHidden = areainfo.invisible && !userPlayer.InvisiArea;
+            if (bHidden)
             {
                 texname = "Owner";
             }
@@ -3327,19 +3325,19 @@ public class GM_GAMEBOARD : GameMode
         sp.Texture = (Texture2D)gameMgr.SM.texCtrl.texlist[texname];
         if (sp.Texture == null)
         {
-            UnityEngine.Debug.Log(sp.Info.Name + " Texture is null (@updateCell)");
+            Debug.Log(sp.Info.Name + " Texture is null (@updateCell)");
             gameMgr.ReloadTexture(sp.Info.getName(), texname);
         }
 
         sp = getSpr("CellValue" + no.ToString("D3"));
         sp.Info.Text = Centering(getLandValueText(no), 8);
-        if (bMat)
+        if (bHidden)
         {
             sp.Info.Text = Centering((areainfo.Income * 5).ToString(), 8);
         }
 
         // 独占リゾートが発生したケース
-        if (isMonopolied(no))
+        if (isMonopolized(no))
         {
             // A monopoly changes the value of every land of that type, so all of their labels are
             // redrawn.
@@ -3349,7 +3347,7 @@ public class GM_GAMEBOARD : GameMode
                 {
                     sp = getSpr("CellValue" + ainfo.ID.ToString("D3"));
                     sp.Info.Text = Centering(getLandValueText(ainfo.ID), 8);
-                    if (bMat)
+                    if (bHidden)
                     {
                         sp.Info.Text = Centering((ainfo.Income * 5).ToString(), 8);
                     }
@@ -3414,7 +3412,7 @@ public class GM_GAMEBOARD : GameMode
         }
         if (upinfo != null)
         {
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < (int)eGB_Const.MAX_ITEM; i++)
             {
                 if (upinfo.item[i] > 0)
                 {
@@ -3509,7 +3507,7 @@ public class GM_GAMEBOARD : GameMode
         gameMgr.scrCtrl.setValue("trig", trig.ToString());
         // 0～99の乱数
         gameMgr.scrCtrl.setValue("Rand100", UnityEngine.Random.Range(0, 100).ToString());
-        UnityEngine.Debug.Log("Chara " + info.ID + " Area " + areainfo.ID + " Turn " + nTurn + " plturn " + tn + " trig " + trig);
+        Debug.Log("Chara " + info.ID + " Area " + areainfo.ID + " Turn " + nTurn + " plturn " + tn + " trig " + trig);
 
         // キャラの位置をスクリプト変数に割り当てる
         for (int ply = 0; ply < GI.entryInfo.Count; ply++)
@@ -3800,10 +3798,10 @@ public class GM_GAMEBOARD : GameMode
 
         // Breadth-first distance map over the 16×9 grid. Start = step, each move subtracts 1, and
         // cells reached with exactly 0 are candidate destinations.
-        int[,] map = new int[16, 9];
-        for (int i = 0; i < 16; i++)
+        int[,] map = new int[(int)eDefaultInfo.MapWidth, (int)eDefaultInfo.MapHeight];
+        for (int i = 0; i < (int)eDefaultInfo.MapWidth; i++)
         {
-            for (int j = 0; j < 9; j++)
+            for (int j = 0; j < (int)eDefaultInfo.MapHeight; j++)
             {
                 map[i, j] = -1;
             }
@@ -3819,9 +3817,9 @@ public class GM_GAMEBOARD : GameMode
         for (int i = 0; i < step; i++)
         {
             // マスから調べる
-            for (int j = 0; j < 9; j++)
+            for (int j = 0; j < (int)eDefaultInfo.MapHeight; j++)
             {
-                for (int k = 0; k < 16; k++)
+                for (int k = 0; k < (int)eDefaultInfo.MapWidth; k++)
                 {
                     if (map[k, j] > 0)
                     {
@@ -3864,10 +3862,10 @@ public class GM_GAMEBOARD : GameMode
 
         // デバッグ表示
         string maps = String.Empty;
-        for (int j = 0; j < 9; j++)
+        for (int j = 0; j < (int)eDefaultInfo.MapHeight; j++)
         {
             maps = String.Empty;
-            for (int k = 0; k < 16; k++)
+            for (int k = 0; k < (int)eDefaultInfo.MapWidth; k++)
             {
                 maps += map[k, j] + " ";
             }
@@ -3880,9 +3878,9 @@ public class GM_GAMEBOARD : GameMode
         int targety = -1;
 
         // 購入と思考する
-        for (int i = 0; i < 16; i++)
+        for (int i = 0; i < (int)eDefaultInfo.MapWidth; i++)
         {
-            for (int j = 0; j < 9; j++)
+            for (int j = 0; j < (int)eDefaultInfo.MapHeight; j++)
             {
                 if (map[i, j] == 0)
                 {
@@ -3956,7 +3954,7 @@ public class GM_GAMEBOARD : GameMode
         PlayerInfo info = (PlayerInfo)GI.entryInfo[ply];
 
         // Returns the last slot holding item `no`, or -1.
-        for (int i = 0; i < 4; i++)
+        for (int i = 0; i < (int)eGB_Const.MAX_ITEM; i++)
         {
             // アイテム有りの時
             if (info.item[i] == no)
@@ -4041,7 +4039,7 @@ public class GM_GAMEBOARD : GameMode
             a.Add(0);
             b.Add(0);
         }
-        for (int i = 0; i < 4; i++)
+        for (int i = 0; i < (int)eGB_Const.MAX_ITEM; i++)
         {
             if ((6 <= info.item[i]) && (info.item[i] <= 16))
             {
@@ -4081,7 +4079,7 @@ public class GM_GAMEBOARD : GameMode
                 }
                 else
                 {
-                    UnityEngine.Debug.Log("al count error i=" + i);
+                    Debug.Log("al count error i=" + i);
                 }
                 int bl = 0;
                 if ((i - 4) < b.Count)
@@ -4090,7 +4088,7 @@ public class GM_GAMEBOARD : GameMode
                 }
                 else
                 {
-                    UnityEngine.Debug.Log("bl count error i=" + i);
+                    Debug.Log("bl count error i=" + i);
                 }
                 if ((al == 1) && (bl == 1))
                 {
@@ -4126,7 +4124,7 @@ public class GM_GAMEBOARD : GameMode
         random = UnityEngine.Random.Range(1, 17);
         if ((info.DiceNum > 2) && (random == 6)) random = 7;
         if ((info.DiceNum == 1) && (11 <= random) && (random <= 16)) random = UnityEngine.Random.Range(6, 11);
-        for (int i = 0; i < 4; i++)
+        for (int i = 0; i < (int)eGB_Const.MAX_ITEM; i++)
         {
             if (info.item[i] == 0)
             {
@@ -4142,7 +4140,7 @@ public class GM_GAMEBOARD : GameMode
         pid++;
         Sprite charaSpr = getSpr("Chara" + pid);
         int x = CELL_LEFT + info.X * CELL_H_MGN - info.Y * CELL_LEFTBACK + (CELL_WIDTH / 2) - (CHARA_WIDTH / 2);
-        int y = CELL_TOP + info.Y * CELL_V_MGN + (CELL_HEIGHT / 4) + ((short)(0)) - 40;
+        int y = CELL_TOP + info.Y * CELL_V_MGN + (CELL_HEIGHT / 4) - 40;
         // Buys only when the last free slot is found and the power covers the current price. Each
         // purchase raises that item's price by its base price, so 50 becomes 100.
         if ((info.MPower >= (int)tohopoly.gi.itemCost[random]) && (buys != -1))
@@ -4152,13 +4150,13 @@ public class GM_GAMEBOARD : GameMode
             string msg = string.Format(tohopoly.TmplSrf[info.ID - 1].ITEMBUY, tohopoly.langMsg[random + 13].Japanese);
             ((GM_SRF)gameMgr.CurrentMode).setSrf(charaSpr.Info.rx + x, charaSpr.Info.ry + y, msg); 
             
-            int val = int.Parse(((int)tohopoly.gi.itemCost[random]).ToString());
+            int val = (int)tohopoly.gi.itemCost[random];
             info.MPower -= (short)val;
-            info.item[buys] = (int)random;
+            info.item[buys] = random;
 
-            int rand = (int)tohopoly.gi.itemCost[random];
-            rand += ItemCost[random];
-            tohopoly.gi.itemCost[random] = rand;
+            int price = (int)tohopoly.gi.itemCost[random];
+            price += ItemCost[random];
+            tohopoly.gi.itemCost[random] = price;
         }
         else 
         {
@@ -4533,11 +4531,11 @@ public class GM_GAMEBOARD : GameMode
             #endregion
             #region ラベル表示
             case eGAMEMODE.GM_LABEL:
-                // stat2 separates an end-of-game label from the turn-start label, which just
+                // resultStat separates an end-of-game label from the turn-start label, which just
                 // closes.
-                if ((stat2 == eGameStatus.GameWin) || (stat2 == eGameStatus.GameLose))
+                if ((resultStat == eGameStatus.GameWin) || (resultStat == eGameStatus.GameLose))
                 {
-                    stat2 = eGameStatus.PrepareTurn;
+                    resultStat = eGameStatus.PrepareTurn;
                     gameMgr.StopBgm();
                     ChangeMode(eGAMEMODE.GM_TITLEMENU);
                 }
@@ -4556,7 +4554,7 @@ public class GM_GAMEBOARD : GameMode
                     case 0:
                         //御籤開始時にプレイヤー値を変えると、不正な値になるので、
                         // ここで加工を行う
-                        short giveOmikuji = (short)0;
+                        short giveOmikuji = 0;
                         drawEffect(info.X, info.Y, 0);
                         int sai = (int)tohopoly.gi.mikujiCost[gameMgr.returnValue.Value];
                         sai++;
@@ -4963,7 +4961,7 @@ public class GM_GAMEBOARD : GameMode
                     case eGameStatus.AskRelease:
                         if (gameMgr.returnValue.Value == 0)
                         {
-                            AreaInfo ainfo = (AreaInfo)GI.areaInfo[forsell];
+                            AreaInfo ainfo = (AreaInfo)GI.areaInfo[releaseAreaId];
                             ainfo.Owner = 0;
 
                             if (isStory)
@@ -5139,7 +5137,7 @@ public class GM_GAMEBOARD : GameMode
                     userPlayer.MPower -= (short)(int.Parse(aln[n].ToString()));
 
                     // 買ったアイテムを空いている場所へ置く
-                    for (int i = 0; i < 4; i++)
+                    for (int i = 0; i < (int)eGB_Const.MAX_ITEM; i++)
                     {
                         if (userPlayer.item[i] == 0)
                         {
@@ -5149,9 +5147,9 @@ public class GM_GAMEBOARD : GameMode
                         }
                     }
 
-                    int just = (int)tohopoly.gi.itemCost[n];
-                    just += ItemCost[n];
-                    tohopoly.gi.itemCost[n] = just;
+                    int price = (int)tohopoly.gi.itemCost[n];
+                    price += ItemCost[n];
+                    tohopoly.gi.itemCost[n] = price;
                 }
                 // Returning from the shop continues movement if steps remain, otherwise the turn
                 // ends.
@@ -5431,11 +5429,11 @@ public class GM_GAMEBOARD : GameMode
 
         // The offer is 0.8 of the wanted land's value to this computer, or 1.2 if it completes a
         // region.
-        float wait = 0.8f;
+        float weight = 0.8f;
         // 地域のラインが揃ってたらアップ
         if (isComplete(cid, trdA1))
         {
-            wait = 1.2f;
+            weight = 1.2f;
         }
 
         // 手持ちのパワーからその分を拠出する
@@ -5447,7 +5445,7 @@ public class GM_GAMEBOARD : GameMode
         trdMP2 *= 10;
 
         // 取引成立させたい価値を渡す相手の準備
-        trdA2 = SearchPrice(cid, (int)(sum * wait) - (trdMP2 / 10));
+        trdA2 = SearchPrice(cid, (int)(sum * weight) - (trdMP2 / 10));
 
         // 取引成立させたい価値が取得できてるか。
         return trdA2.Count > 0;
@@ -5523,8 +5521,8 @@ public class GM_GAMEBOARD : GameMode
             // A home cell is never offered.
             if ((info.Owner == cid) && (info.ID != mine.IncomePoint))
             {
-                int call = evalAssetValue(cid, info.ID);
-                if ((smaller < call) && (call < bigger))
+                int assetValue = evalAssetValue(cid, info.ID);
+                if ((smaller < assetValue) && (assetValue < bigger))
                 {
                     prcs.Add((int)info.ID);
                     Debug.Log("提供リスト " + info.Name);
@@ -5602,7 +5600,7 @@ public class GM_GAMEBOARD : GameMode
     /// </summary>
     /// <param name="cid"></param>
     /// <returns></returns>
-    Hashtable evalNecessarity(int cid)
+    Hashtable evalNecessity(int cid)
     {
         Hashtable cands = new Hashtable();
 
@@ -5611,17 +5609,17 @@ public class GM_GAMEBOARD : GameMode
         {
             if (ainfo.Owner != 0 && ainfo.Owner != cid)
             {
-                int attest = evalAssetValue(cid, ainfo.ID);
-                if (cands.ContainsKey(attest))
+                int assetValue = evalAssetValue(cid, ainfo.ID);
+                if (cands.ContainsKey(assetValue))
                 {
-                    Debug.Log("既存追加 キー " + attest + " = " + ainfo.ID);
-                    ((ArrayList)cands[attest]).Add(ainfo.ID);
+                    Debug.Log("既存追加 キー " + assetValue + " = " + ainfo.ID);
+                    ((ArrayList)cands[assetValue]).Add(ainfo.ID);
                 }
                 else
                 {
-                    Debug.Log("新規追加 キー " + attest + " = " + ainfo.ID);
-                    cands[attest] = new ArrayList();
-                    ((ArrayList)cands[attest]).Add(ainfo.ID);
+                    Debug.Log("新規追加 キー " + assetValue + " = " + ainfo.ID);
+                    cands[assetValue] = new ArrayList();
+                    ((ArrayList)cands[assetValue]).Add(ainfo.ID);
                 }
             }
         }
